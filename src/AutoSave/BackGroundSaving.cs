@@ -1,0 +1,64 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Threading;
+using Autodesk.Revit.UI;
+using LanvoRo.ThisApp;
+using Newtonsoft.Json;
+
+namespace LanvoRo.AutoSave {
+    public class BackGroundSaving {
+        private bool _autoSaveBool;
+        private Autodesk.Revit.ApplicationServices.Application App;
+        int _minuteTime;
+        private readonly Autodesk.Revit.UI.UIApplication UiApp;
+        private readonly string jsonFile = "settings.json";
+
+        public BackGroundSaving(UIApplication uiapp) {
+            try {
+                ReadJson();
+            }
+            catch (Exception) {
+                /*ignore*/
+            }
+
+            UiApp = uiapp;
+            App = uiapp.Application;
+            var bw = new BackgroundWorker();
+            bw.DoWork += RunProjectLock;
+            bw.RunWorkerAsync();
+        }
+
+        void RunProjectLock(object sender, DoWorkEventArgs e) {
+            // The flag is read once from settings at construction, and a later change has no
+            // effect on this run.
+            if (!_autoSaveBool) return;
+            const string command = "CustomCtrl_%CustomCtrl_%LanvoRo%AutoSave%AutoSave";
+            var postableCommandId = RevitCommandId.LookupCommandId(command);
+            var docs = UiApp.Application.Documents;
+            // The add-in command is posted only after at least one document is open, checking once
+            // per second.
+            while (docs.IsEmpty) {
+                Thread.Sleep(1000);
+                docs = UiApp.Application.Documents;
+            }
+
+            // Waits one more second after a document appears before posting the command.
+            Thread.Sleep(1000);
+            UiApp.PostCommand(postableCommandId);
+        }
+
+        public void ReadJson() {
+            try {
+                string dataJson = File.ReadAllText(Path.Combine(AppConfig.Instance.Paths.Settings));
+                var data = new AutoSaveJsonClass();
+                data = JsonConvert.DeserializeObject<AutoSaveJsonClass>(dataJson);
+                _autoSaveBool = data.AutoSave;
+                _minuteTime = data.MinuteTime;
+            }
+            catch {
+                /*ignore*/
+            }
+        }
+    }
+}

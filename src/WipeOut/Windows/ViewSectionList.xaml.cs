@@ -1,0 +1,174 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using LanvoRo.ThisApp;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+
+namespace LanvoRo.WipeOut.Windows
+{
+    public partial class ViewSectionList : System.Windows.Window
+    {
+        /// <summary>
+        /// Static, so every instance of this window shares one result until the next OK or Cancel.
+        /// </summary>
+        public static bool Ok = false;
+        private readonly Autodesk.Revit.DB.Document doc;
+        private string _viewName;
+
+        public List<VarExtension> AllFamiliesExtension { get; set; } = new List<VarExtension>();
+        public List<VarExtension> SelectedFamiliesExtension { get; set; } = new List<VarExtension>();
+
+
+        /// <summary>
+        /// Builds one row per section view, then restores saved ticks. Select all stays on only if
+        /// restoring fails.
+        /// </summary>
+        public ViewSectionList(UIDocument uiDoc)
+        {
+            //General form
+            this.doc = uiDoc.Document;
+
+            InitializeComponent();
+
+            //Form style
+            this.DataContext = this;
+            this.Icon = (System.Windows.Media.ImageSource)AppConfig.Instance.IconWindow;
+            SelectAll.IsChecked = true;
+
+            // Элементы
+            var allFamilies = new FilteredElementCollector(doc).OfClass(typeof(ViewSection)).WhereElementIsNotElementType().Cast<ViewSection>().ToList();
+
+            foreach (var fam in allFamilies)
+            {
+                var fileExtension = new VarExtension(fam);
+                AllFamiliesExtension.Add(fileExtension);
+            }
+
+            // A missing, unreadable or malformed settings file lands in the empty catch, so every
+            // row stays ticked from Select all.
+            try
+            {
+                ReadJson();
+                // Clears both radio buttons so neither one claims to describe the restored mix of
+                // ticks.
+                SelectAll.IsChecked = SelectNone.IsChecked = false;
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        private void UnCheckedClick(object sender, RoutedEventArgs e)
+        {
+            var key = SelectedFamiliesExtension;
+            // ToList forces the Select to run, because the assignments happen only while it is
+            // enumerated.
+            key.Select(v => v.IsSelected = false).ToList();
+        }
+
+        private void CheckedClick(object sender, RoutedEventArgs e)
+        {
+            var key = SelectedFamiliesExtension;
+            key.Select(v => v.IsSelected = true).ToList();
+        }
+
+        /// <summary>
+        /// A row click turns off Select none if the subset is non-empty, and Select all if any item
+        /// in it is unticked.
+        /// </summary>
+        private void Click_Click(object sender, RoutedEventArgs e)
+        {
+            var key = SelectedFamiliesExtension;
+            if (key.Any())
+                SelectNone.IsChecked = false;
+
+            if (key.Any(v => v.IsSelected == false))
+                SelectAll.IsChecked = false;
+
+            DataGridMla.UnselectAll();
+        }
+
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            Ok = false;
+            Close();
+        }
+
+        /// <summary>
+        /// The ticked subset is taken before the file is written and the window closes.
+        /// </summary>
+        private void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+            SelectedFamiliesExtension = AllFamiliesExtension.Where(ex => ex.IsSelected).ToList();
+            Ok = true;
+            WriteJson();
+            Close();
+        }
+
+        private void SelectAll_Checked(object sender, RoutedEventArgs e)
+        {
+            foreach (var mla in AllFamiliesExtension)
+            {
+                mla.IsSelected = true;
+            }
+        }
+
+        private void SelectNone_Checked(object sender, RoutedEventArgs e)
+        {
+            foreach (var mla in AllFamiliesExtension)
+            {
+                mla.IsSelected = false;
+            }
+        }
+
+        /// <summary>
+        /// Saves one flag per row in grid order, together with the project title.
+        /// </summary>
+        private void WriteJson()
+        {
+            WipeOutClass dataClass = new WipeOutClass();
+            dataClass.SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList();
+            dataClass.ProjectTitle = doc.Title;
+
+            var text = JsonConvert.SerializeObject(dataClass, Formatting.Indented);
+
+            File.WriteAllText(AppConfig.Instance.Paths.ViewSectionList, text);
+        }
+
+        /// <summary>
+        /// Flags are matched to rows by position only. Zip stops at the shorter list, so extra rows
+        /// keep their current state.
+        /// </summary>
+        private void ReadJson()
+        {
+            var json = File.ReadAllText(AppConfig.Instance.Paths.ViewSectionList);
+            WipeOutClass data = new WipeOutClass();
+            data = JsonConvert.DeserializeObject<WipeOutClass>(json);
+            // Exact title match; a file saved for another project leaves the grid as it is.
+            if (doc.Title == data.ProjectTitle)
+            {
+                var ptrList = data.SelectedFamilies;
+
+                // ToList forces the Zip to run, so the flags are applied here.
+                ptrList.Zip(AllFamiliesExtension, (b, a) => a.IsSelected = b).ToList();
+            }
+        }
+
+      
+    }
+
+}
+
+namespace LanvoRo.ThisApp
+{
+    public class WipeOutClass
+    {
+        public string ProjectTitle;
+        public List<bool> SelectedFamilies;
+    }
+}
