@@ -3,7 +3,6 @@ using System.Windows.Interop;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Selection;
 using LanvoRo.LanvoRoConnect;
 using LanvoRo.LanvoRoMessageBox;
 using Application = Autodesk.Revit.ApplicationServices.Application;

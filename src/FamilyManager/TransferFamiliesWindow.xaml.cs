@@ -9,7 +9,6 @@ using System.Windows.Media.Imaging;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Events;
 using LanvoRo.DataGridLib;
 using LanvoRo.LanvoRoConnect;
 using LanvoRo.LanvoRoMessageBox;

@@ -368,7 +368,7 @@ public partial class RevitWipeOutWd
                     .OfCategory( BuiltInCategory.OST_GridChains )
                     .ToElementIds().ToList();
                 var gridIds2 = new FilteredElementCollector( _viewModel.Doc )
-                    .OfClass( typeof( Grid ) )
+                    .OfClass( typeof( Autodesk.Revit.DB.Grid ) )
                     .ToElementIds().ToList();
                 // Rooms, grid chains and Grid elements are collected by separate queries and
                 // joined without removing duplicates. An id that appears twice is attempted twice,
