@@ -3,7 +3,6 @@ using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using LanvoRo.ThisApp;
-using LanvoRo.WipeOut.Helpers;
 using Newtonsoft.Json;
 
 namespace LanvoRo.WipeOut.Windows;
