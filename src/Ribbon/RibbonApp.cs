@@ -78,6 +78,7 @@ namespace LanvoRo.Ribbon
 
         public Result OnShutdown(UIControlledApplication app)
         {
+            RibbonHelpers.OnShutdownHelper(app);
             // Detaches both handlers that OnStartup attached.
             AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
             app.ControlledApplication.ApplicationInitialized -= OnApplicationInitialized;

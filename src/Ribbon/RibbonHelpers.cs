@@ -4,6 +4,8 @@ using System.Linq;
 using System.Windows.Media.Imaging;
 using Autodesk.Revit.UI;
 using LanvoRo.ThisApp;
+using LanvoRo.LemonSqueezy;
+using LanvoRo.Localization;
 
 
 namespace LanvoRo.Ribbon
@@ -84,12 +86,19 @@ namespace LanvoRo.Ribbon
 
         public static void OnStartupHelper(UIControlledApplication app)
         {
+            // Configure comes first: the counts saved by an earlier session are looked up under the
+            // app's name.
+            LanvoRoTelemetry.Configure(AppConfig.Instance.AppName, null);
+            LanvoRoTelemetry.InitializeCache();
+            TranslationManager.LoadLanguage(LanguageConfigHelper.LoadLanguage());
+            Task.Run(CheckLicenseBg.BackgroundLicenseCheckAsync);
         }
 
 
 
         public static void OnShutdownHelper(UIControlledApplication app)
         {
+            LanvoRoTelemetry.SendTelemetryOnShutdown();
         }
     }
 
