@@ -33,6 +33,7 @@ namespace LanvoRo
         public virtual string LanvoroWeb => "https://vendor.example/";
         public virtual string DonateWeb => "https://vendor.example/#don";
         public virtual string VersionWeb => "https://vendor.example/wp-json/vendor/data/";
+        public virtual string LsHelp => "https://vendor.example/help/";
 
         // =========================================================
         // 4. PATH PROPERTIES & RESOURCES

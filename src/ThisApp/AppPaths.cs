@@ -46,6 +46,7 @@ namespace LanvoRo.ThisApp
 
         public string LanguageFilePath => Path.Combine(LanguagePath, LanguageFileName);
         public string DonateFilePath => Path.Combine(DonateFolderPath, DonateFileName);
+        public string AccessLicenseLsFilePath => Path.Combine(LicenseFolderPath, LicenseFileName);
         public string LogPath => Path.Combine(AppFolderPath, "Logs");
         public string SortSettingsPath => Path.Combine(AppFolderPath, "sort_settings.json");
 
