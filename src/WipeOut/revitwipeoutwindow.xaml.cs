@@ -11,7 +11,7 @@ using Autodesk.Revit.UI;
 using LanvoRo.LanvoRoConnect;
 using LanvoRo.LanvoRoMessageBox;
 using LanvoRo.Others;
-using LanvoRo.Others.VarExtensions;
+using LanvoRo.ThisApp;
 using LanvoRo.WipeOut.Windows;
 
 namespace LanvoRo.WipeOut;
@@ -303,7 +303,7 @@ public partial class RevitWipeOutWd
         if( elList.Any() )
         {
             // This takes one type id per distinct type of the remaining link instances.
-            var instanceIds = elList.DistinctBy( ins => ins.GetTypeId() ).Select( ins => ins.GetTypeId() ).ToList();
+            var instanceIds = elList.CusDistinctBy( ins => ins.GetTypeId() ).Select( ins => ins.GetTypeId() ).ToList();
 
             foreach( var id in linkTypeElIds )
             {
