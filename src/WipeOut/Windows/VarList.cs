@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using LanvoRo.ThisApp;
+using Newtonsoft.Json;
+using System;
+
+namespace LanvoRo.WipeOut.Windows;
+/// <summary>
+/// Base of the pickers that list every element of one class (images, levels, links, imports) as
+/// VarExtension rows for ticking; the ticks are saved per project title like the element list.
+/// A picker's XAML names its grid DataGridMla and its radio buttons SelectAll and SelectNone.
+/// </summary>
+public class VarList<T> : Window where T : Element
+{
+    /// <summary>
+    /// Static and one per element class, so a caller reads a picker's result from its type.
+    /// </summary>
+    public static bool Ok;
+    private Document doc;
+    private string _jsonPath;
+    private RadioButton _selectAll;
+    private RadioButton _selectNone;
+    private DataGrid _dataGrid;
+    public List<VarExtension> AllFamiliesExtension { get; set; } = new List<VarExtension>();
+    public List<VarExtension> SelectedFamiliesExtension { get; set; } = new List<VarExtension>();
+
+    /// <summary>
+    /// Fills the picker once its XAML is loaded: one row per element, made by newRow, and the
+    /// ticks saved in jsonPath.
+    /// </summary>
+    protected void Fill(UIDocument uiDoc, Func<T, VarExtension> newRow, string jsonPath)
+    {
+        doc = uiDoc.Document;
+        _jsonPath = jsonPath;
+        _selectAll = (RadioButton)FindName("SelectAll");
+        _selectNone = (RadioButton)FindName("SelectNone");
+        _dataGrid = (DataGrid)FindName("DataGridMla");
+        DataContext = this;
+        Icon = AppConfig.Instance.IconWindow;
+        _selectAll.IsChecked = true;
+
+        // Elements are kept in collector order with no sorting, and the saved ticks are matched
+        // to that order.
+        var elements = new FilteredElementCollector(doc)
+            .OfClass(typeof(T)).Cast<T>().ToList();
+
+        foreach (var element in elements)
+        {
+            AllFamiliesExtension.Add(newRow(element));
+        }
+
+        // A missing or unreadable settings file is ignored and everything stays ticked. When it
+        // loads, neither radio button stays checked.
+        try
+        {
+            ReadJson();
+            _selectAll.IsChecked = _selectNone.IsChecked = false;
+        }
+        catch (Exception) { }
+    }
+    protected void UnCheckedClick(object sender, RoutedEventArgs e)
+    {
+        var selectedFamilies = SelectedFamiliesExtension;
+        // ToList forces the lazy Select to run; the list is empty until OK is pressed.
+        selectedFamilies.Select(v => v.IsSelected = false).ToList();
+    }
+    protected void CheckedClick(object sender, RoutedEventArgs e)
+    {
+        var selectedFamilies = SelectedFamiliesExtension;
+        selectedFamilies.Select(v => v.IsSelected = true).ToList();
+    }
+    protected void Click_Click(object sender, RoutedEventArgs e)
+    {
+        var selectedFamilies = SelectedFamiliesExtension;
+        if (selectedFamilies.Any())
+        {
+            _selectNone.IsChecked = false;
+        }
+
+        if (selectedFamilies.Any(v => !v.IsSelected))
+        {
+            _selectAll.IsChecked = false;
+        }
+
+        _dataGrid.UnselectAll();
+
+    }
+    protected void btnCancel_Click(object sender, RoutedEventArgs e)
+    {
+        Ok = false;
+        Close();
+    }
+    protected void btnOk_Click(object sender, RoutedEventArgs e)
+    {
+        // Captured before Close so a caller can read the ticked rows afterwards.
+        SelectedFamiliesExtension = AllFamiliesExtension.Where(ex => ex.IsSelected).ToList();
+        Ok = true;
+        WriteJson();
+        Close();
+    }
+    protected void SelectAll_Checked(object sender, RoutedEventArgs e)
+    {
+        foreach (var variante in AllFamiliesExtension)
+        {
+            variante.IsSelected = true;
+        }
+    }
+
+    protected void SelectNone_Checked(object sender, RoutedEventArgs e)
+    {
+        foreach (var variante in AllFamiliesExtension)
+        {
+            variante.IsSelected = false;
+        }
+    }
+    /// <summary>
+    /// Writes one flag per row in list order, so the file only fits while the set and order of
+    /// elements stay the same.
+    /// </summary>
+    private void WriteJson()
+    {
+        var wClass = new WipeOutClass
+        {
+            SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList(),
+            ProjectTitle = doc.Title
+        };
+        var file = JsonConvert.SerializeObject(wClass, Formatting.Indented);
+        File.WriteAllText(_jsonPath, file);
+    }
+    private void ReadJson()
+    {
+        var jsonText = File.ReadAllText(_jsonPath);
+        var wClass = new WipeOutClass();
+        wClass = JsonConvert.DeserializeObject<WipeOutClass>(jsonText);
+
+        if (doc.Title != wClass.ProjectTitle) return;
+
+        var checkboxes = wClass.SelectedFamilies;
+        // Matched by position; Zip stops at the shorter list, so extra rows keep their current
+        // state.
+        AllFamiliesExtension.Zip(checkboxes, (a, b) => a.IsSelected = b).ToList();
+    }
+}
