@@ -1,0 +1,44 @@
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using LanvoRo.WipeOut;
+using Xunit;
+
+namespace AutoSaveNC.Tests;
+
+public class WipeOutTests
+{
+    private readonly Document _doc = new Document { Title = "Project" };
+    private readonly Level _level;
+    private readonly RevitWipeOutVm _vm;
+
+    public WipeOutTests()
+    {
+        _level = _doc.AddElement(new Level { Elevation = 9.8 });
+        _vm = new RevitWipeOutVm(new UIApplication(new Application { ActiveDocument = _doc }));
+    }
+
+    [Fact]
+    public void DeleteElementIds_DeletesTheElementAndCountsIt()
+    {
+        Assert.Equal(1, _vm.DeleteElementIds(_level.Id, "Delete Levels"));
+        Assert.Null(_doc.GetElement(_level.Id));
+        Assert.True(_doc.IsModified);
+    }
+
+    [Fact]
+    public void DeleteElementIds_RefusedByRevit_CountsNothingAndLeavesTheDocument()
+    {
+        Assert.Equal(0, _vm.DeleteElementIds(new ElementId(42), "Delete Levels"));
+        Assert.Same(_level, _doc.GetElement(_level.Id));
+        Assert.False(_doc.IsModified);
+        // The transaction is closed, so the next delete can start its own.
+        Assert.False(_doc.IsModifiable);
+    }
+
+    [Fact]
+    public void LevelRow_ShowsElevationInMillimetresAndFeet()
+    {
+        Assert.Equal("Elevation: 3048mm (10ft)", new VarExtension(_level).Name);
+    }
+}
