@@ -32,8 +32,8 @@ namespace LanvoRo
             uidoc = uiapp?.ActiveUIDocument;
             doc = uidoc?.Document;
 
-            // Runs before the command body, so an update check that throws escapes Execute and no
-            // telemetry is recorded.
+            // Runs before the command body; the check itself runs once a session in the
+            // background, so the command neither waits on it nor sees its failures.
             if (CheckUpdate)
             {
                 // Check for updates (can be conditionally enabled/disabled in derived classes)
