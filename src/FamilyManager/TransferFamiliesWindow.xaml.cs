@@ -394,6 +394,27 @@ namespace LanvoRo.FamilyManager
             _viewModel.SelectedFamiliesTransfer.Clear();
         }
 
+        /// <summary>
+        /// Hands the node picked in the tree to the view model, which AddViews reads.
+        /// </summary>
+        private void FamiliesTreeView_OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            _viewModel.SelectedFamiliesTransfer.Clear();
+            if (e.NewValue is FamilyExtension selected) _viewModel.SelectedFamiliesTransfer.Add(selected);
+        }
+
+        /// <summary>
+        /// Hands the rows picked in the grid to the view model, which RemoveViews reads.
+        /// </summary>
+        private void FamiliesDataGrid_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            _viewModel.SelectedFamiliesExtension.Clear();
+            foreach (var item in FamiliesDataGrid.SelectedItems.OfType<FamilyExtension>())
+            {
+                _viewModel.SelectedFamiliesExtension.Add(item);
+            }
+        }
+
         private void btnAddAllViews_Click(object sender, RoutedEventArgs e)
         {
             _viewModel.AddAllViews();
