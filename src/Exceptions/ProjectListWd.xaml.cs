@@ -186,16 +186,15 @@ namespace LanvoRo.Exceptions
         {
             var temp = new ExceptionProjects() { DocPaths = DocPaths };
             string json = JsonConvert.SerializeObject(temp, Formatting.Indented);
-            // Rewrites the whole settings file with just the DocPaths object; any other content in
-            // that file is replaced.
-            File.WriteAllText(AppConfig.Instance.Paths.Settings, json);
+            // The list has its own file in the app's folder, apart from the Auto-Save settings.
+            File.WriteAllText(Path.Combine(AppConfig.Instance.Paths.AppFolderPath, jsonFile), json);
         }
 
         public void ReadJson()
         {
             try
             {
-                string jsonData = File.ReadAllText(AppConfig.Instance.Paths.Settings);
+                string jsonData = File.ReadAllText(Path.Combine(AppConfig.Instance.Paths.AppFolderPath, jsonFile));
                 ExceptionProjects temp = new ExceptionProjects();
                 temp = JsonConvert.DeserializeObject<ExceptionProjects>(jsonData);
                 // If the file is missing or unreadable, the exception is swallowed and DocPaths
