@@ -21,6 +21,7 @@ namespace LanvoRo.QuickCmd
         public static void SyncWithoutRelinquishing(this Document doc, bool autoSave, string comment)
         {
             TransactWithCentralOptions transOptions = new TransactWithCentralOptions();
+            transOptions.SetLockCallback(new SynchLockCallback());
 
             SynchronizeWithCentralOptions syncOptions =
                 new SynchronizeWithCentralOptions();
