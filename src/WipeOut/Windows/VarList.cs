@@ -11,7 +11,7 @@ using System;
 
 namespace LanvoRo.WipeOut.Windows;
 /// <summary>
-/// Base of the pickers that list every element of one class (levels, links, imports) as
+/// Base of the pickers that list every element of one class (images, levels, links, imports) as
 /// VarExtension rows for ticking; the ticks are saved per project title like the element list.
 /// A picker's XAML names its grid DataGridMla and its radio buttons SelectAll and SelectNone.
 /// </summary>
