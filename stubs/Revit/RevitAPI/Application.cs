@@ -29,8 +29,6 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public bool Erase(Document document) { lock (_documents) return _documents.Remove(document); }
-
         public IEnumerator<Document> GetEnumerator() { lock (_documents) return _documents.ToList().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

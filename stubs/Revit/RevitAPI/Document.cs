@@ -31,9 +31,6 @@ namespace Autodesk.Revit.DB
         /// <summary>True while a transaction is open, the only time the document may change.</summary>
         public bool IsModifiable => OpenTransaction != null;
 
-        /// <summary>How many times the document was saved, synchronized or saved as.</summary>
-        public int SaveCount { get; private set; }
-
         public TransactWithCentralOptions LastTransactWithCentralOptions { get; private set; }
         public SynchronizeWithCentralOptions LastSynchronizeWithCentralOptions { get; private set; }
 
@@ -101,7 +98,6 @@ namespace Autodesk.Revit.DB
             if (IsModifiable)
                 throw new InvalidOperationException("The document cannot be saved while a transaction is open.");
             IsModified = false;
-            SaveCount++;
         }
 
         public void SaveAs(string filepath)
@@ -111,7 +107,6 @@ namespace Autodesk.Revit.DB
             PathName = filepath;
             Title = Path.GetFileNameWithoutExtension(filepath);
             IsModified = false;
-            SaveCount++;
         }
 
         public ModelPath GetWorksharingCentralModelPath()
@@ -128,7 +123,6 @@ namespace Autodesk.Revit.DB
             LastTransactWithCentralOptions = transactOptions;
             LastSynchronizeWithCentralOptions = syncOptions;
             if (syncOptions.SaveLocalAfter) IsModified = false;
-            SaveCount++;
         }
 
         /// <summary>Opens the family's own document, titled and located after its .rfa file.</summary>

@@ -14,7 +14,6 @@ namespace Autodesk.Revit.DB
         public ElementId(long value) { Value = value; }
 
         public long Value { get; }
-        public int IntegerValue => (int)Value;
 
         public bool Equals(ElementId other) => other is not null && other.Value == Value;
         public override bool Equals(object obj) => Equals(obj as ElementId);
@@ -24,24 +23,14 @@ namespace Autodesk.Revit.DB
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
     }
 
-    public enum CategoryType { Invalid, Model, Annotation, Internal, AnalyticalModel }
+    public enum CategoryType { Invalid, Model, Annotation }
 
     public enum BuiltInCategory
     {
-        INVALID = -1,
         OST_Rooms = -2000160,
         OST_RoomSeparationLines = -2000066,
         OST_GridChains = -2000221,
-        OST_Grids = -2000220,
-        OST_Levels = -2000240,
-        OST_CLines = -2000083,
-        OST_RvtLinks = -2001352,
-        OST_RasterImages = -2000560,
-        OST_Views = -2000279,
-        OST_Walls = -2000011,
         OST_Doors = -2000023,
-        OST_GenericAnnotation = -2000150,
-        OST_ProfileFamilies = -2003000,
     }
 
     public class Category
@@ -62,7 +51,7 @@ namespace Autodesk.Revit.DB
         public bool CanAddSubcategory { get; }
     }
 
-    public enum BuiltInParameter { INVALID = -1, IMPORT_SYMBOL_NAME = -1002303 }
+    public enum BuiltInParameter { IMPORT_SYMBOL_NAME = -1002303 }
 
     public class Parameter
     {
@@ -76,21 +65,12 @@ namespace Autodesk.Revit.DB
         private readonly ICollection<Parameter> _items;
         internal ParameterSet(ICollection<Parameter> items) { _items = items; }
         public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public IEnumerator<Parameter> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     /// <summary>The elements a command was handed; the add-in never reads it.</summary>
-    public class ElementSet : IEnumerable<Element>
-    {
-        private readonly List<Element> _items = new List<Element>();
-        public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
-        public void Insert(Element element) => _items.Add(element);
-        public IEnumerator<Element> GetEnumerator() => _items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
+    public class ElementSet { }
 
     public class Element
     {

@@ -7,11 +7,11 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed }
 
-    public enum FailureSeverity { None, Warning, Error, DocumentCorruption }
+    public enum FailureSeverity { None, Warning, Error }
 
-    public enum FailureProcessingResult { Continue, ProceedWithRollBack, ProceedWithCommit, WaitForUserInput }
+    public enum FailureProcessingResult { Continue, ProceedWithRollBack }
 
     public interface IFailuresPreprocessor
     {
@@ -36,7 +36,6 @@ namespace Autodesk.Revit.DB
         internal FailureMessageAccessor(FailureMessage message) { Message = message; }
         internal FailureMessage Message { get; }
         public FailureSeverity GetSeverity() => Message.Severity;
-        public string GetDescriptionText() => Message.Description;
     }
 
     public class FailuresAccessor
@@ -81,9 +80,7 @@ namespace Autodesk.Revit.DB
         public Transaction(Document document, string name) : this(document) { Name = name; }
 
         public string Name { get; private set; }
-        public TransactionStatus Status { get; private set; } = TransactionStatus.Uninitialized;
-
-        public TransactionStatus GetStatus() => Status;
+        private TransactionStatus Status { get; set; } = TransactionStatus.Uninitialized;
 
         public TransactionStatus Start(string name)
         {
@@ -163,13 +160,11 @@ namespace Autodesk.Revit.DB
 
         public TransactionGroup(Document document) { _document = document; }
 
-        public string Name { get; private set; }
-        public TransactionStatus Status { get; private set; } = TransactionStatus.Uninitialized;
+        private TransactionStatus Status { get; set; } = TransactionStatus.Uninitialized;
 
         public TransactionStatus Start(string name)
         {
             if (_document.OpenTransaction != null) throw new InvalidOperationException("A transaction is open in the document.");
-            Name = name;
             _snapshot = _document.Snapshot();
             _wasModified = _document.IsModified;
             return Status = TransactionStatus.Started;

@@ -4,19 +4,9 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ViewType
-    {
-        Undefined, FloorPlan, CeilingPlan, Elevation, ThreeD, Schedule, DrawingSheet, ProjectBrowser,
-        Report, DraftingView, Legend, SystemBrowser, EngineeringPlan, AreaPlan, Section, Detail,
-        CostReport, LoadsReport, PresureLossReport, ColumnSchedule, PanelSchedule, Walkthrough,
-        Rendering, SystemsAnalysisReport, Internal,
-    }
+    public enum ViewType { Undefined, FloorPlan, ThreeD, ProjectBrowser, SystemBrowser }
 
-    public enum DisplayStyle
-    {
-        Undefined, Wireframe, HLR, Shading, ShadingWithEdges, Rendering, Realistic, FlatColors,
-        RealisticWithEdges,
-    }
+    public enum DisplayStyle { Undefined, Wireframe, HLR, Shading }
 
     public class View : Element
     {
@@ -35,8 +25,6 @@ namespace Autodesk.Revit.DB
             _isolated.Clear();
             _isolated.UnionWith(elementIds);
         }
-
-        public bool IsTemporaryHideIsolateActive() => _isolated.Count > 0;
 
         /// <summary>False for an element outside a temporary isolation or hidden in this view.</summary>
         internal bool Shows(Element element)

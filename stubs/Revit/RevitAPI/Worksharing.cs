@@ -33,7 +33,6 @@ namespace Autodesk.Revit.DB
         private RelinquishOptions _relinquishOptions = new RelinquishOptions(true);
 
         public bool SaveLocalAfter { get; set; }
-        public bool SaveLocalBefore { get; set; } = true;
         public string Comment { get; set; } = string.Empty;
 
         public void SetRelinquishOptions(RelinquishOptions options) => _relinquishOptions = options;

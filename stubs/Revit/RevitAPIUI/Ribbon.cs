@@ -87,7 +87,7 @@ namespace Autodesk.Revit.UI
         }
     }
 
-    public enum ContextualHelpType { Url = 1, ChmFile = 3, ContextId = 4 }
+    public enum ContextualHelpType { Url = 1, ChmFile = 3 }
 
     public class ContextualHelp
     {
@@ -153,12 +153,10 @@ namespace Autodesk.Revit.UI
         {
             Name = data.Name;
             ItemText = data.Text;
-            ToolTip = data.ToolTip;
         }
 
         public string Name { get; }
         public string ItemText { get; set; }
-        public string ToolTip { get; set; }
     }
 
     public class PushButton : RibbonItem

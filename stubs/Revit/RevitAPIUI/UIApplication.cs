@@ -131,7 +131,7 @@ namespace Autodesk.Revit.UI
             => new RevitCommandId("ID_" + postableCommand.ToString().ToUpperInvariant()) { Postable = postableCommand };
     }
 
-    public enum TaskDialogResult { None = 0, Ok = 1, Cancel = 2, Yes = 6, No = 7, Close = 8 }
+    public enum TaskDialogResult { None = 0, Ok = 1, Cancel = 2, Close = 8 }
 
     /// <summary>Writes its text out: the stand-in has no Revit window to show it in.</summary>
     public class TaskDialog
