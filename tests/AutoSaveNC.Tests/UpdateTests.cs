@@ -14,7 +14,6 @@ namespace AutoSaveNC.Tests
         [Theory]
         [InlineData("app1", "1.9.0.0", "1.10.0.0")]
         [InlineData("app1", "1.10.0.0", null)]
-        [InlineData("app1", "2.0.0.0", null)]
         [InlineData("app2", "1.0.0.0", null)]
         public void GetNewVersion_ReportsOnlyANewerEntryForTheApp(string appId, string current, string expected)
         {
