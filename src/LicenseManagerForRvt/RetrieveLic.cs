@@ -32,12 +32,9 @@ public static class RetrieveLic
             if (string.IsNullOrEmpty(licenseKey)) licenseKey = licInfo.licenseKey;
             if (string.IsNullOrEmpty(licenseKey)) return;
 
-            string content;
-            using (var client = BaseInfo.CreateAuthorizedClient())
-            {
-                var response = await client.GetAsync($"{BaseInfo.ApiBaseUrl}/licenses/validate/{Uri.EscapeDataString(licenseKey)}");
-                content = await response.Content.ReadAsStringAsync();
-            }
+            // The ping is the server's validate answer for the key.
+            var (connected, _, content) = await new LicenseApiService().PingAsync(licenseKey);
+            if (!connected) return;
 
             var json = JObject.Parse(content);
             if ((bool?)json["success"] == true)
