@@ -35,14 +35,15 @@ namespace LanvoRo.AutoSave {
         // Safety margin in milliseconds to account for save operation duration
         private const int SafetyMarginInMilliseconds = 30000; // 30 seconds
 
-        // CancellationTokenSource to control task cancellation
-        private CancellationTokenSource? _cts;
+        // CancellationTokenSource to control task cancellation; shared by every window, so closing
+        // one can cancel the loop that an earlier window started
+        private static CancellationTokenSource? _cts;
 
         // current background run belong to this those process, other process have to used
         private bool _newBgRun;
 
-        // Project name in Exceptions list
-        private List<string>  _projectList;
+        // Project name in Exceptions list; shared, so the running loop sees the list as it now stands
+        private static List<string>  _projectList;
 
         public AutoSaveClearBackupWd(Autodesk.Revit.UI.UIApplication uiapp) {
             UiApp = uiapp;
@@ -134,10 +135,14 @@ namespace LanvoRo.AutoSave {
                 }
             }
             finally {
-                // Clearing the flag on every exit, including cancel and error, lets the next
-                // window close start a new loop.
-                _newBgRun = false;
-                WriteRunBgStt();
+                // A loop cancelled by a newer one leaves the status file to that loop. A loop that
+                // ends by itself clears NewBgRun, so the next window close starts a new loop, and
+                // keeps IsAutoRunning as the last Project Info run left it.
+                if (!cancellationToken.IsCancellationRequested) {
+                    ReadRunBgStt();
+                    _newBgRun = false;
+                    WriteRunBgStt();
+                }
             }
         }
 
@@ -283,18 +288,20 @@ namespace LanvoRo.AutoSave {
             // cancel old process
             _cts?.Cancel();
             _cts = new CancellationTokenSource();
+            var token = _cts.Token;
 
             var bw = new BackgroundWorker();
             bw.WorkerSupportsCancellation = true;
             // The async loop is blocked on inside the worker thread, so this worker stays busy
             // until the loop ends.
-            bw.DoWork += (sender, e) => AutoSaveBackground(sender, e, _cts.Token).GetAwaiter().GetResult();
+            bw.DoWork += (sender, e) => AutoSaveBackground(sender, e, token).GetAwaiter().GetResult();
             bw.RunWorkerAsync();
         }
 
         private void OpenExceptionsBtn(object sender, RoutedEventArgs e) {
             ProjectListWd projectListWd = new ProjectListWd();
             projectListWd.ShowDialog();
+            _projectList = projectListWd.GetProjectName();
         }
 
         /**

@@ -109,11 +109,8 @@ namespace LanvoRo.Exceptions
             if (selectedItems.Count < 2)
             {
                 var row = ((System.Windows.Controls.Button)sender).GetParent<DataGridRow>();
-                // The row's index in the grid's Items is used to index Projects, so the two must
-                // list the same items in the same order; sorting or filtering the grid would make
-                // this pick the wrong project.
-                int rowIndex = ProjectData.Items.IndexOf(row.Item);
-                ProjectList selectedProject = Projects[rowIndex];
+                // The row's own item, so a sorted grid still removes the project in that row.
+                ProjectList selectedProject = (ProjectList)row.Item;
 
                 selectedProjects.Add(selectedProject);
             }

@@ -101,20 +101,17 @@ namespace LanvoRo.QuickCmd
                 progressBarWd.Show();
 
                 // Sync takes precedence over a plain save; AutoSave then only controls whether the
-                // local copy is saved after syncing. A non-workshared document with AutoSync on is
-                // neither synced nor saved.
-                if (AutoSync)
+                // local copy is saved after syncing. A document that cannot sync is saved when
+                // AutoSave is on.
+                if (AutoSync && !doc.IsFamilyDocument && doc.IsWorkshared)
                 {
-                    if (!doc.IsFamilyDocument && doc.IsWorkshared)
+                    try
                     {
-                        try
-                        {
-                            doc.SyncWithoutRelinquishing(this.AutoSave, SyncComment);
-                        }
-                        catch (Exception ex)
-                        {
-                            MyMsgBox.Show("Error", "AutoSync will be skipped this time.\nBecause:\n" + ex.Message + "\nMaybe you are in the middle of a Revit command!", MessageBoxButton.OK, MessageBoxImage.None);
-                        }
+                        doc.SyncWithoutRelinquishing(this.AutoSave, SyncComment);
+                    }
+                    catch (Exception ex)
+                    {
+                        MyMsgBox.Show("Error", "AutoSync will be skipped this time.\nBecause:\n" + ex.Message + "\nMaybe you are in the middle of a Revit command!", MessageBoxButton.OK, MessageBoxImage.None);
                     }
                 }
                 else if (this.AutoSave)
