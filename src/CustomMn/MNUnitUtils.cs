@@ -1,7 +1,7 @@
 namespace LanvoRo.CustomMn
 {
     /// <summary>
-    /// Length conversions between Revit's internal feet and millimetres.
+    /// Length conversion from Revit's internal feet to millimetres.
     /// </summary>
     public static class MNUnitUtils
     {
@@ -11,7 +11,5 @@ namespace LanvoRo.CustomMn
         /// Feet to millimetres, the unit the level label prints.
         /// </summary>
         public static double FeetToMeter(this double feet) => feet * MmPerFoot;
-
-        public static double MmToFeet(double mm) => mm / MmPerFoot;
     }
 }

@@ -32,10 +32,10 @@ namespace LanvoRo.WipeOut
 
         public VarExtension(Level level)
         {
-            // The elevation is rounded before the conversion, so both figures in the label come
-            // from the same whole number of feet.
+            // Both figures come from the level's own elevation, each rounded: 3500 mm reads
+            // "Elevation: 3500mm (11ft)".
             var ft = Math.Round(level.Elevation);
-            Name = $"Elevation: {ft.FeetToMeter()}mm ({ft}ft)";
+            Name = $"Elevation: {Math.Round(level.Elevation.FeetToMeter())}mm ({ft}ft)";
             Level = level;
             IsSelected = true;
         }

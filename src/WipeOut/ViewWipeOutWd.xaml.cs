@@ -53,9 +53,9 @@ namespace LanvoRo.WipeOut
                 // processed.
                 Close();
                 new ShowError(ex);
+                return;
             }
 
-            // This is set even after the catch has closed the window.
             DialogResult = true;
         }
 

@@ -50,7 +50,7 @@ public partial class RevitWipeOutWd
         // The groups run in a fixed order on the UI thread: reference planes, models, levels,
         // links, imports, rooms and grids, then images. Models go before levels, and the level
         // step asks for confirmation only when models were not wiped. If any step throws, the
-        // window is closed and the error is shown. The remaining groups are not run.
+        // window is closed and the error is recorded. The remaining groups are not run.
         try
         {
             // START
@@ -68,9 +68,9 @@ public partial class RevitWipeOutWd
         {
             Close();
             new ShowError( ex );
+            return;
         }
 
-        // This line also runs after the catch has closed the window.
         DialogResult = true;
     }
 
@@ -433,8 +433,9 @@ public partial class RevitWipeOutWd
         // Owner is set only after the modal ShowDialog returns, so the picker is shown without an
         // owner. The same order is used in each picker handler below.
         ele.Owner = MainWindow;
-        // Ok is read from the type, not the instance. A cancelled picker leaves any earlier list
-        // in place, or leaves it null so the full collection is used.
+        // Ok is read from the type, not the instance, and starts false each time a picker opens.
+        // A picker closed without OK leaves any earlier list in place, or leaves it null so the
+        // full collection is used.
         if( !ElementList.Ok ) return;
         _models = ele.SelectedFamiliesExtension.Select( ex => ex.ElementDoc ).ToList();
     }

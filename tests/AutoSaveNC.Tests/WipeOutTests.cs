@@ -14,7 +14,7 @@ public class WipeOutTests
 
     public WipeOutTests()
     {
-        _level = _doc.AddElement(new Level { Elevation = 9.8 });
+        _level = _doc.AddElement(new Level { Elevation = 3500 / 304.8 });
         _vm = new RevitWipeOutVm(new UIApplication(new Application { ActiveDocument = _doc }));
     }
 
@@ -39,6 +39,6 @@ public class WipeOutTests
     [Fact]
     public void LevelRow_ShowsElevationInMillimetresAndFeet()
     {
-        Assert.Equal("Elevation: 3048mm (10ft)", new VarExtension(_level).Name);
+        Assert.Equal("Elevation: 3500mm (11ft)", new VarExtension(_level).Name);
     }
 }

@@ -24,6 +24,7 @@ namespace LanvoRo.WipeOut.Windows
         public List<VarExtension> SelectedFamiliesExtension { get; set; } = new List<VarExtension>();
         public ElementList(UIDocument uiDoc)
         {
+            Ok = false;
             doc = uiDoc.Document;
             InitializeComponent();
             DataContext = this;

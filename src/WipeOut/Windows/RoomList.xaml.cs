@@ -16,6 +16,7 @@ public partial class RoomList : Window
     /// </summary>
     public RoomList(UIDocument uiDoc)
     {
+        Ok = false;
         doc = uiDoc.Document;
         InitializeComponent();
         DataContext = this;

@@ -35,6 +35,7 @@ public class VarList<T> : Window where T : Element
     /// </summary>
     protected void Fill(UIDocument uiDoc, Func<T, VarExtension> newRow, string jsonPath)
     {
+        Ok = false;
         doc = uiDoc.Document;
         _jsonPath = jsonPath;
         _selectAll = (RadioButton)FindName("SelectAll");

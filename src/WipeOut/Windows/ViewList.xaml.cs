@@ -16,6 +16,7 @@ public partial class ViewList : Window
     /// </summary>
     public ViewList(UIDocument uiDoc)
     {
+        Ok = false;
         doc = uiDoc.Document;
         InitializeComponent();
         DataContext = this;

@@ -15,6 +15,7 @@ public partial class ViewScheduleList : Window
     /// </summary>
     public ViewScheduleList(UIDocument uiDoc)
     {
+        Ok = false;
         doc = uiDoc.Document;
         InitializeComponent();
         DataContext = this;

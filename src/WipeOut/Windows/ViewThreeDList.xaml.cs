@@ -16,7 +16,7 @@ namespace LanvoRo.WipeOut.Windows
     public partial class ViewThreeDList : Window
     {
         /// <summary>
-        /// Static, so every instance of this window shares one result until the next OK or Cancel.
+        /// Static, so every instance of this window shares one result; it starts false when one opens.
         /// </summary>
         public static bool Ok = false;
         private readonly Autodesk.Revit.DB.Document doc;
@@ -32,6 +32,7 @@ namespace LanvoRo.WipeOut.Windows
         /// </summary>
         public ViewThreeDList(UIDocument uiDoc)
         {
+            Ok = false;
             //General form
             this.doc = uiDoc.Document;
 
