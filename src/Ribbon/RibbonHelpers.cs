@@ -4,8 +4,7 @@ using System.Linq;
 using System.Windows.Media.Imaging;
 using Autodesk.Revit.UI;
 using LanvoRo.ThisApp;
-using LanvoRo.LemonSqueezy;
-using LanvoRo.Localization;
+using LanvoRo.LicenseManager;
 
 
 namespace LanvoRo.Ribbon
@@ -90,8 +89,7 @@ namespace LanvoRo.Ribbon
             // app's name.
             LanvoRoTelemetry.Configure(AppConfig.Instance.AppName, null);
             LanvoRoTelemetry.InitializeCache();
-            TranslationManager.LoadLanguage(LanguageConfigHelper.LoadLanguage());
-            Task.Run(CheckLicenseBg.BackgroundLicenseCheckAsync);
+            Task.Run(ReadLicHelper.CheckDonateLicAsync);
         }
 
 

@@ -2,25 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using LanvoRo;
-using LanvoRo.Localization;
 using Xunit;
 
 namespace AutoSaveNC.Tests
 {
-    public class TranslationTests
-    {
-        [Fact]
-        public void LoadedLanguageGivesItsTextAndTheCallersDefaultOtherwise()
-        {
-            TranslationManager.LoadLanguage("fr-FR");
-            Assert.Equal("Activer", TranslationManager.Translate("Btn_ActivateLicense", "Activate"));
-            Assert.Equal("Not a key", TranslationManager.Translate("No_Such_Key", "Not a key"));
-
-            TranslationManager.LoadLanguage("xx-XX");
-            Assert.Equal("Activate", TranslationManager.Translate("Btn_ActivateLicense", "Activate"));
-        }
-    }
-
     public class TelemetryTests
     {
         [Fact]
