@@ -45,11 +45,14 @@ namespace RevitHost
             var doc = new Document { Title = "Sample", PathName = Path.Combine(Path.GetTempPath(), "Sample.rvt"), IsModified = true };
             var level = doc.AddElement(new Level { Name = "Level 1", Elevation = 10 });
             doc.ActiveView = doc.AddElement(new ViewPlan { Name = "Level 1", ViewType = ViewType.FloorPlan });
-            doc.AddElement(new View3D { Name = "{3D}", ViewType = ViewType.ThreeD });
+            doc.ActiveView.SetTypeId(doc.AddElement(new ElementType { Name = "Floor Plan" }).Id);
+            doc.AddElement(new View3D { Name = "{3D}", ViewType = ViewType.ThreeD })
+                .SetTypeId(doc.AddElement(new ElementType { Name = "3D View" }).Id);
             var doors = new Category("Doors", BuiltInCategory.OST_Doors, CategoryType.Model);
             var family = doc.AddElement(new Family { Name = "Single Door", FamilyCategory = doors });
             var symbol = doc.AddElement(new FamilySymbol { Name = "900 x 2100", Family = family });
-            doc.AddElement(new FamilyInstance { Symbol = symbol, LevelId = level.Id, Phased = true });
+            doc.AddElement(new FamilyInstance { Symbol = symbol, LevelId = level.Id, Phased = true })
+                .SetParameter(BuiltInParameter.ALL_MODEL_MARK, "1");
             return doc;
         }
 

@@ -17,15 +17,12 @@ namespace Autodesk.Revit.DB
         private readonly List<Document> _documents = new List<Document>();
 
         public bool IsEmpty { get { lock (_documents) return _documents.Count == 0; } }
-        public int Size { get { lock (_documents) return _documents.Count; } }
 
-        public bool Insert(Document document)
+        internal void Insert(Document document)
         {
             lock (_documents)
             {
-                if (_documents.Contains(document)) return false;
-                _documents.Add(document);
-                return true;
+                if (!_documents.Contains(document)) _documents.Add(document);
             }
         }
 

@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
     public class Document : IDisposable
     {
         private readonly SortedDictionary<long, Element> _elements = new SortedDictionary<long, Element>();
-        private readonly List<FailureMessage> _postedFailures = new List<FailureMessage>();
         private long _nextId = 100000;
         private Family _editedFamily;
 
@@ -36,7 +35,6 @@ namespace Autodesk.Revit.DB
 
         internal Transaction OpenTransaction { get; set; }
         internal IEnumerable<Element> Elements => _elements.Values;
-        internal List<FailureMessage> PostedFailures => _postedFailures;
 
         /// <summary>Adds a new element to the document and gives it an id.</summary>
         public T AddElement<T>(T element) where T : Element
@@ -75,14 +73,6 @@ namespace Autodesk.Revit.DB
 
             IsModified = true;
             return deleted;
-        }
-
-        /// <summary>Reports a failure to the open transaction, which hands it to its preprocessor.</summary>
-        public void PostFailure(FailureMessage failure)
-        {
-            if (!IsModifiable)
-                throw new InvalidOperationException("Failures can only be posted inside a transaction.");
-            _postedFailures.Add(failure);
         }
 
         public void Regenerate()

@@ -41,17 +41,15 @@ namespace Autodesk.Revit.DB
             BuiltInCategory = builtInCategory;
             CategoryType = categoryType;
             CanAddSubcategory = canAddSubcategory;
-            Id = new ElementId((long)builtInCategory);
         }
 
         public string Name { get; }
-        public ElementId Id { get; }
         public BuiltInCategory BuiltInCategory { get; }
         public CategoryType CategoryType { get; }
         public bool CanAddSubcategory { get; }
     }
 
-    public enum BuiltInParameter { IMPORT_SYMBOL_NAME = -1002303 }
+    public enum BuiltInParameter { IMPORT_SYMBOL_NAME = -1002303, ALL_MODEL_MARK = -1001203 }
 
     public class Parameter
     {
@@ -123,7 +121,6 @@ namespace Autodesk.Revit.DB
     /// <summary>Revit's id for a spec or group; the add-in only declares fields of it.</summary>
     public class ForgeTypeId
     {
-        public ForgeTypeId(string typeId) { TypeId = typeId; }
-        public string TypeId { get; }
+        private ForgeTypeId() { }
     }
 }

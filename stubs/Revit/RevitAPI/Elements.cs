@@ -12,7 +12,7 @@ namespace Autodesk.Revit.DB
         public bool IsInPlace { get; set; }
 
         /// <summary>The .rfa file the family came from; empty when it has none.</summary>
-        public string SourcePath { get; set; } = string.Empty;
+        internal string SourcePath { get; set; } = string.Empty;
 
         public ISet<ElementId> GetFamilySymbolIds()
             => new HashSet<ElementId>(Document?.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id)

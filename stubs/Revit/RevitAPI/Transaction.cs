@@ -1,6 +1,6 @@
 // Stand-in for Revit's API (Revit, a CAD host, can't be had): transactions and transaction
 // groups over a document's elements (a rollback restores the elements the document held), and
-// the failures that a committing transaction hands to its preprocessor.
+// the failure types that a preprocessor is written against.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,39 +18,30 @@ namespace Autodesk.Revit.DB
         FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor);
     }
 
-    /// <summary>A failure that Revit (or a host) posts to the open transaction.</summary>
-    public class FailureMessage
-    {
-        public FailureMessage(FailureSeverity severity, string description)
-        {
-            Severity = severity;
-            Description = description;
-        }
-
-        internal FailureSeverity Severity { get; }
-        internal string Description { get; }
-    }
-
+    /// <summary>
+    /// One failure of a committing transaction. Revit builds these; nothing in the stand-in posts
+    /// a failure, so a commit never hands any to a preprocessor.
+    /// </summary>
     public class FailureMessageAccessor
     {
-        internal FailureMessageAccessor(FailureMessage message) { Message = message; }
-        internal FailureMessage Message { get; }
-        public FailureSeverity GetSeverity() => Message.Severity;
+        private readonly FailureSeverity _severity;
+        internal FailureMessageAccessor(FailureSeverity severity) { _severity = severity; }
+        public FailureSeverity GetSeverity() => _severity;
     }
 
+    /// <summary>The failures Revit hands to a preprocessor.</summary>
     public class FailuresAccessor
     {
-        private readonly List<FailureMessage> _failures;
-        internal FailuresAccessor(List<FailureMessage> failures) { _failures = failures; }
+        private readonly List<FailureMessageAccessor> _failures;
+        internal FailuresAccessor(List<FailureMessageAccessor> failures) { _failures = failures; }
 
-        public IList<FailureMessageAccessor> GetFailureMessages()
-            => _failures.Select(f => new FailureMessageAccessor(f)).ToList();
+        public IList<FailureMessageAccessor> GetFailureMessages() => _failures.ToList();
 
         public void DeleteWarning(FailureMessageAccessor failure)
         {
             if (failure.GetSeverity() != FailureSeverity.Warning)
                 throw new ArgumentException("Only a warning can be deleted.", nameof(failure));
-            _failures.Remove(failure.Message);
+            _failures.Remove(failure);
         }
     }
 
@@ -59,8 +50,6 @@ namespace Autodesk.Revit.DB
         private IFailuresPreprocessor _preprocessor;
 
         internal FailureHandlingOptions Copy() => new FailureHandlingOptions { _preprocessor = _preprocessor };
-
-        public IFailuresPreprocessor GetFailuresPreprocessor() => _preprocessor;
 
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor)
         {
@@ -94,7 +83,6 @@ namespace Autodesk.Revit.DB
             if (_document.OpenTransaction != null) throw new InvalidOperationException("Another transaction is already open in the document.");
             _snapshot = _document.Snapshot();
             _wasModified = _document.IsModified;
-            _document.PostedFailures.Clear();
             _document.OpenTransaction = this;
             return Status = TransactionStatus.Started;
         }
@@ -104,27 +92,12 @@ namespace Autodesk.Revit.DB
         public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureOptions = options.Copy();
 
         /// <summary>
-        /// Hands the posted failures to the preprocessor; warnings left over are written out, an
-        /// error left over (or a preprocessor asking for it) rolls the transaction back.
+        /// Keeps the changes. Revit would first hand the failures the changes raised to the
+        /// preprocessor; the stand-in raises none.
         /// </summary>
         public TransactionStatus Commit()
         {
             EnsureStarted();
-            var failures = _document.PostedFailures;
-            var result = failures.Count > 0
-                ? _failureOptions.GetFailuresPreprocessor()?.PreprocessFailures(new FailuresAccessor(failures)) ?? FailureProcessingResult.Continue
-                : FailureProcessingResult.Continue;
-
-            if (result == FailureProcessingResult.ProceedWithRollBack || failures.Any(f => f.Severity >= FailureSeverity.Error))
-            {
-                foreach (var error in failures.Where(f => f.Severity >= FailureSeverity.Error))
-                    Console.WriteLine($"Revit error: {error.Description}");
-                return RollBack();
-            }
-
-            foreach (var warning in failures)
-                Console.WriteLine($"Revit warning: {warning.Description}");
-            failures.Clear();
             _document.OpenTransaction = null;
             _document.IsModified = true;
             return Status = TransactionStatus.Committed;
@@ -135,7 +108,6 @@ namespace Autodesk.Revit.DB
             EnsureStarted();
             _document.Restore(_snapshot);
             _document.IsModified = _wasModified;
-            _document.PostedFailures.Clear();
             _document.OpenTransaction = null;
             return Status = TransactionStatus.RolledBack;
         }
@@ -151,7 +123,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>Groups transactions; Assimilate merges them into one, RollBack undoes them all.</summary>
+    /// <summary>Groups transactions; Assimilate merges them into one, disposing it unclosed undoes them all.</summary>
     public class TransactionGroup : IDisposable
     {
         private readonly Document _document;
@@ -170,15 +142,13 @@ namespace Autodesk.Revit.DB
             return Status = TransactionStatus.Started;
         }
 
-        public TransactionStatus Commit() => Close(TransactionStatus.Committed);
         public TransactionStatus Assimilate() => Close(TransactionStatus.Committed);
 
-        public TransactionStatus RollBack()
+        private void RollBack()
         {
-            var status = Close(TransactionStatus.RolledBack);
+            Close(TransactionStatus.RolledBack);
             _document.Restore(_snapshot);
             _document.IsModified = _wasModified;
-            return status;
         }
 
         private TransactionStatus Close(TransactionStatus status)

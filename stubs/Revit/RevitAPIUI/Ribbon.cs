@@ -1,6 +1,6 @@
 // Stand-in for Revit's UI API (Revit, a CAD host, can't be had): the ribbon that an add-in builds
-// at start-up. Panels keep their buttons, and every push button is registered under the id Revit
-// gives it, so that RevitCommandId.LookupCommandId finds it.
+// at start-up. Panels keep their buttons, and every push button on a panel is registered under
+// the id Revit gives it, so that RevitCommandId.LookupCommandId finds it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,13 +66,13 @@ namespace Autodesk.Revit.UI
             {
                 case PushButtonData push:
                     item = new PushButton(push);
-                    Register(push, itemData.Name);
+                    lock (Buttons) Buttons[$"CustomCtrl_%CustomCtrl_%{TabName}%{Name}%{itemData.Name}"] = push;
                     break;
                 case SplitButtonData split:
-                    item = new SplitButton(split, this);
+                    item = new SplitButton(split);
                     break;
                 case PulldownButtonData pulldown:
-                    item = new PulldownButton(pulldown, this);
+                    item = new PulldownButton(pulldown);
                     break;
                 default:
                     throw new ArgumentException("Unsupported ribbon item.");
@@ -80,25 +80,14 @@ namespace Autodesk.Revit.UI
             _items.Add(item);
             return item;
         }
-
-        internal void Register(PushButtonData data, string path)
-        {
-            lock (Buttons) Buttons[$"CustomCtrl_%CustomCtrl_%{TabName}%{Name}%{path}"] = data;
-        }
     }
 
     public enum ContextualHelpType { Url = 1, ChmFile = 3 }
 
+    /// <summary>The help Revit opens on F1 over a button; the stand-in opens no help.</summary>
     public class ContextualHelp
     {
-        public ContextualHelp(ContextualHelpType helpType, string helpPath)
-        {
-            HelpType = helpType;
-            HelpPath = helpPath;
-        }
-
-        public ContextualHelpType HelpType { get; }
-        public string HelpPath { get; }
+        public ContextualHelp(ContextualHelpType helpType, string helpPath) { }
     }
 
     public abstract class RibbonItemData
@@ -114,8 +103,7 @@ namespace Autodesk.Revit.UI
         public string ToolTip { get; set; }
         public string LongDescription { get; set; }
         public ImageSource ToolTipImage { get; set; }
-        public ContextualHelp ContextualHelp { get; private set; }
-        public void SetContextualHelp(ContextualHelp contextualHelp) => ContextualHelp = contextualHelp;
+        public void SetContextualHelp(ContextualHelp contextualHelp) { }
     }
 
     public abstract class ButtonData : RibbonItemData
@@ -167,10 +155,9 @@ namespace Autodesk.Revit.UI
 
     public class PulldownButton : RibbonItem
     {
-        private readonly RibbonPanel _panel;
         private readonly List<PushButton> _buttons = new List<PushButton>();
 
-        internal PulldownButton(PulldownButtonData data, RibbonPanel panel) : base(data) { _panel = panel; }
+        internal PulldownButton(PulldownButtonData data) : base(data) { }
 
         public IList<PushButton> GetItems() => _buttons.ToList();
 
@@ -179,13 +166,12 @@ namespace Autodesk.Revit.UI
             if (_buttons.Any(b => b.Name == buttonData.Name)) throw new ArgumentException($"A button named {buttonData.Name} already exists.");
             var button = new PushButton(buttonData);
             _buttons.Add(button);
-            _panel.Register(buttonData, $"{Name}%{buttonData.Name}");
             return button;
         }
     }
 
     public class SplitButton : PulldownButton
     {
-        internal SplitButton(SplitButtonData data, RibbonPanel panel) : base(data, panel) { }
+        internal SplitButton(SplitButtonData data) : base(data) { }
     }
 }

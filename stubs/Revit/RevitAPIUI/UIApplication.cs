@@ -84,8 +84,6 @@ namespace Autodesk.Revit.UI
 
     public class UIDocument
     {
-        public UIDocument(Document document) : this(document, null) { }
-
         internal UIDocument(Document document, UIApplication application)
         {
             Document = document;
@@ -112,9 +110,8 @@ namespace Autodesk.Revit.UI
 
     public class RevitCommandId
     {
-        private RevitCommandId(string name) { Name = name; }
+        private RevitCommandId() { }
 
-        public string Name { get; }
         internal PushButtonData Button { get; private set; }
         internal PostableCommand? Postable { get; private set; }
 
@@ -124,11 +121,11 @@ namespace Autodesk.Revit.UI
         /// </summary>
         public static RevitCommandId LookupCommandId(string name)
             => RibbonPanel.Buttons.TryGetValue(name ?? string.Empty, out var button)
-                ? new RevitCommandId(name) { Button = button }
+                ? new RevitCommandId { Button = button }
                 : null;
 
         public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand)
-            => new RevitCommandId("ID_" + postableCommand.ToString().ToUpperInvariant()) { Postable = postableCommand };
+            => new RevitCommandId { Postable = postableCommand };
     }
 
     public enum TaskDialogResult { None = 0, Ok = 1, Cancel = 2, Close = 8 }
