@@ -11,7 +11,7 @@ namespace Autodesk.Revit.DB
 
     public enum FailureSeverity { None, Warning, Error }
 
-    public enum FailureProcessingResult { Continue, ProceedWithRollBack }
+    public enum FailureProcessingResult { Continue }
 
     public interface IFailuresPreprocessor
     {
