@@ -90,17 +90,18 @@ namespace LanvoRo.AutoSave {
                     // place.
                     ReadJson();
 
-                    var docs = _app.Documents;
+                    // Revit's API is only called on its own thread, the window's dispatcher thread.
+                    var docs = Dispatcher.Invoke(() => _app.Documents);
                     // With no open documents the loop polls every second and does not wait a full
                     // interval.
-                    if (docs.IsEmpty) {
+                    if (Dispatcher.Invoke(() => docs.IsEmpty)) {
                         await Task.Delay(1000, cancellationToken); // Ensuring the task is cancellable
                         continue;
                     }
 
                     // The active document can change between cycles, so it is fetched again before
                     // the checks run.
-                    _doc = UiApp.ActiveUIDocument.Document;
+                    _doc = Dispatcher.Invoke(() => UiApp.ActiveUIDocument.Document);
 
                     try {
                         // Wait time per cycle is the interval minus a 30 second margin, so 5
@@ -113,13 +114,13 @@ namespace LanvoRo.AutoSave {
                         // Both checks have to pass before the save command is posted.
                         // CheckCondition also posts its own Save for a document with no path, then
                         // returns false so this post does not repeat it.
-                        if (CheckCondition() && SkipCondition()) {
+                        if (Dispatcher.Invoke(() => CheckCondition() && SkipCondition())) {
                             // These flags go to the shared status file before posting, so that a
                             // window opened later can see that a loop is already running.
                             _newBgRun = true;
                             _isAutoRunning = true;
                             WriteRunBgStt();
-                            SaveCommand.RunQuickCmd(UiApp);
+                            Dispatcher.Invoke(() => SaveCommand.RunQuickCmd(UiApp));
                         }
                     }
                     catch (OperationCanceledException) {
@@ -154,9 +155,9 @@ namespace LanvoRo.AutoSave {
 
             // Doc in Exception list
             if (_projectList!= null && _projectList.Contains(IOPath.GetFileNameWithoutExtension(_doc.PathName))) {
-                // The notice is built on the window's dispatcher thread. The 3 second sleep blocks
-                // that thread while it is shown.
-                Dispatcher.Invoke(() => {
+                // The notice is built on the window's dispatcher thread and closes itself after 3
+                // seconds without blocking that thread.
+                Dispatcher.Invoke(async () => {
                     var progressBarWd = new ThisApp.AutoCloseProgressWd {
                         TextContent = {
                             Text = "Project: " + IOPath.GetFileNameWithoutExtension(_doc.PathName)
@@ -166,7 +167,7 @@ namespace LanvoRo.AutoSave {
                     IntPtr revitHandle = UiDoc.Application.MainWindowHandle;
                     new WindowInteropHelper(progressBarWd).Owner = revitHandle;
                     progressBarWd.Show();
-                    System.Threading.Thread.Sleep(3000);
+                    await Task.Delay(3000);
                     progressBarWd.Close();
                 });
                 return false;
@@ -179,14 +180,14 @@ namespace LanvoRo.AutoSave {
 
             // no change
             if (!_doc.IsModified) {
-                Dispatcher.Invoke(() => {
+                Dispatcher.Invoke(async () => {
                     var progressBarWd = new ThisApp.AutoCloseProgressWd {
                         TextContent = { Text = "The AutoSave feature ignores this session because nothing has changed!" }
                     };
                     IntPtr revitHandle = UiDoc.Application.MainWindowHandle;
                     new WindowInteropHelper(progressBarWd).Owner = revitHandle;
                     progressBarWd.Show();
-                    System.Threading.Thread.Sleep(3000);
+                    await Task.Delay(3000);
                     progressBarWd.Close();
                 });
                 return false;
@@ -229,14 +230,14 @@ namespace LanvoRo.AutoSave {
             // SaveFamily is off. The close checks keep at least one of the two on.
             if (!SaveProject) {
                 if (!_doc.IsFamilyDocument) {
-                    Dispatcher.Invoke(() => {
+                    Dispatcher.Invoke(async () => {
                         var progressBarWd = new ThisApp.AutoCloseProgressWd {
                             TextContent = { Text = "The AutoSave feature ignores PROJECT documents!" }
                         };
                         IntPtr revitHandle = UiDoc.Application.MainWindowHandle;
                         new WindowInteropHelper(progressBarWd).Owner = revitHandle;
                         progressBarWd.Show();
-                        System.Threading.Thread.Sleep(3000);
+                        await Task.Delay(3000);
                         progressBarWd.Close();
                     });
                     return false;
@@ -245,14 +246,14 @@ namespace LanvoRo.AutoSave {
 
             if (!SaveFamily) {
                 if (_doc.IsFamilyDocument) {
-                    Dispatcher.Invoke(() => {
+                    Dispatcher.Invoke(async () => {
                         var progressBarWd = new ThisApp.AutoCloseProgressWd {
                             TextContent = { Text = "The AutoSave feature ignores FAMILY documents!" }
                         };
                         IntPtr revitHandle = UiDoc.Application.MainWindowHandle;
                         new WindowInteropHelper(progressBarWd).Owner = revitHandle;
                         progressBarWd.Show();
-                        System.Threading.Thread.Sleep(3000);
+                        await Task.Delay(3000);
                         progressBarWd.Close();
                     });
                     return false;

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Threading;
+using System.Windows.Threading;
 using Autodesk.Revit.UI;
 using LanvoRo.ThisApp;
 using Newtonsoft.Json;
@@ -13,6 +14,8 @@ namespace LanvoRo.AutoSave {
         int _minuteTime;
         private readonly Autodesk.Revit.UI.UIApplication UiApp;
         private readonly string jsonFile = "settings.json";
+        // Revit's API thread: the one that builds this object, at ApplicationInitialized
+        private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
 
         public BackGroundSaving(UIApplication uiapp) {
             try {
@@ -34,18 +37,19 @@ namespace LanvoRo.AutoSave {
             // effect on this run.
             if (!_autoSaveBool) return;
             const string command = "CustomCtrl_%CustomCtrl_%LanvoRo%AutoSave%AutoSave";
-            var postableCommandId = RevitCommandId.LookupCommandId(command);
-            var docs = UiApp.Application.Documents;
+            // This runs on a worker thread, so each call to Revit's API is made on its own thread.
+            var postableCommandId = _dispatcher.Invoke(() => RevitCommandId.LookupCommandId(command));
+            var docs = _dispatcher.Invoke(() => UiApp.Application.Documents);
             // The add-in command is posted only after at least one document is open, checking once
             // per second.
-            while (docs.IsEmpty) {
+            while (_dispatcher.Invoke(() => docs.IsEmpty)) {
                 Thread.Sleep(1000);
-                docs = UiApp.Application.Documents;
+                docs = _dispatcher.Invoke(() => UiApp.Application.Documents);
             }
 
             // Waits one more second after a document appears before posting the command.
             Thread.Sleep(1000);
-            UiApp.PostCommand(postableCommandId);
+            _dispatcher.Invoke(() => UiApp.PostCommand(postableCommandId));
         }
 
         public void ReadJson() {

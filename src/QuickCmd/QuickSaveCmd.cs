@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
+using System.Windows.Threading;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -52,16 +53,23 @@ namespace LanvoRo.QuickCmd
             {
                 if (_isAutoRunning)
                 {
-                    // Fire-and-forget: Execute returns while the save waits, so exceptions there
-                    // are caught inside AutoSaveRunning, not by the catch below.
-                    _ = AutoSaveRunning(uiapp, doc);
+                    // Execute waits for the countdown and the save, pumping the window messages, so
+                    // the save runs inside this command. Exceptions there are caught inside
+                    // AutoSaveRunning, not by the catch below.
+                    var frame = new DispatcherFrame();
+                    Dispatcher.CurrentDispatcher.InvokeAsync(async () =>
+                    {
+                        try { await AutoSaveRunning(uiapp, doc); }
+                        finally { frame.Continue = false; }
+                    });
+                    Dispatcher.PushFrame(frame);
                 }
                 else
                 {
                     ManuallyFeature(doc);
                 }
 
-                // The pending-run flag is cleared and persisted right away so the next invocation
+                // The pending-run flag is cleared and persisted after the run so the next invocation
                 // opens the info window unless the timer sets it again.
                 _isAutoRunning = false;
                 WriteRunBgStt();
@@ -111,7 +119,7 @@ namespace LanvoRo.QuickCmd
                     }
                     catch (Exception ex)
                     {
-                        MyMsgBox.Show("Error", "AutoSync will be skipped this time.\nBecause:\n" + ex.Message + "\nMaybe you are in the middle of a Revit command!", MessageBoxButton.OK, MessageBoxImage.None);
+                        MyMsgBox.Show("AutoSync will be skipped this time.\nBecause:\n" + ex.Message + "\nMaybe you are in the middle of a Revit command!", "Error", MessageBoxButton.OK, MessageBoxImage.None);
                     }
                 }
                 else if (this.AutoSave)
@@ -122,7 +130,7 @@ namespace LanvoRo.QuickCmd
                     }
                     catch (Exception ex)
                     {
-                        MyMsgBox.Show("Error", "AutoSave will be skipped this time.\nBecause:\n" + ex.Message + "\nMaybe you are in the middle of a Revit command!", MessageBoxButton.OK, MessageBoxImage.None);
+                        MyMsgBox.Show("AutoSave will be skipped this time.\nBecause:\n" + ex.Message + "\nMaybe you are in the middle of a Revit command!", "Error", MessageBoxButton.OK, MessageBoxImage.None);
                     }
                 }
 
@@ -135,7 +143,7 @@ namespace LanvoRo.QuickCmd
             }
             catch (Exception ex)
             {
-                MyMsgBox.Show("Error", ex.ToString(), MessageBoxButton.OK, MessageBoxImage.None);
+                MyMsgBox.Show(ex.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.None);
             }
             finally
             {

@@ -53,8 +53,8 @@ namespace LanvoRo.ThisApp
             }
             
             ShowStopWatch2();
-            // The cast comes before the multiply, so 2.7 seconds waits 2000 ms.
-            await Task.Delay((int)_seconds * 1000);
+            // Fractions count: 2.7 seconds waits 2700 ms.
+            await Task.Delay((int)(_seconds * 1000));
             // Closes the window even when _turnOff kept it from being shown.
             _stopWatchWd.Close();
         }
