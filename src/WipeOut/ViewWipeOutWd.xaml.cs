@@ -282,10 +282,8 @@ namespace LanvoRo.WipeOut
             if (WipeAllViews.IsChecked == false) return;
 
             var wdSelectionFamilies = new ViewList(_viewModel.UiDoc);
-            wdSelectionFamilies.ShowDialog();
-            // Owner is assigned only after ShowDialog returns, so it has no effect on the dialog
-            // that was just shown.
             wdSelectionFamilies.Owner = MainWindow;
+            wdSelectionFamilies.ShowDialog();
             // Ok is read as a static member of the list window type, not from this instance.
             if (!ViewList.Ok) return;
 
@@ -299,8 +297,8 @@ namespace LanvoRo.WipeOut
             if (WipeSection.IsChecked == false) return;
 
             var wdSelectionFamilies = new ViewSectionList(_viewModel.UiDoc);
-            wdSelectionFamilies.ShowDialog();
             wdSelectionFamilies.Owner = MainWindow;
+            wdSelectionFamilies.ShowDialog();
             if (!ViewSectionList.Ok) return;
 
             _sectionViewIds = wdSelectionFamilies.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
@@ -311,8 +309,8 @@ namespace LanvoRo.WipeOut
             if (WipeSchedule.IsChecked == false) return;
 
             var wdSelectionFamilies = new ViewScheduleList(_viewModel.UiDoc);
-            wdSelectionFamilies.ShowDialog();
             wdSelectionFamilies.Owner = MainWindow;
+            wdSelectionFamilies.ShowDialog();
             if (!ViewScheduleList.Ok) return;
             
             _scheduleViewIds = wdSelectionFamilies.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
@@ -323,8 +321,8 @@ namespace LanvoRo.WipeOut
             if (WipeSheets.IsChecked == false) return;
 
             var wdSelectionFamilies = new ViewSheetList(_viewModel.UiDoc);
-            wdSelectionFamilies.ShowDialog();
             wdSelectionFamilies.Owner = MainWindow;
+            wdSelectionFamilies.ShowDialog();
             if (!ViewSheetList.Ok) return;
             
             _sheetViewIds = wdSelectionFamilies.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
@@ -335,8 +333,8 @@ namespace LanvoRo.WipeOut
             if (WipeThreeD.IsChecked == false) return;
 
             var wdSelectionFamilies = new ViewThreeDList(_viewModel.UiDoc);
-            wdSelectionFamilies.ShowDialog();
             wdSelectionFamilies.Owner = MainWindow;
+            wdSelectionFamilies.ShowDialog();
             if (!ViewThreeDList.Ok) return;
             
             _threeDViewIds = wdSelectionFamilies.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();

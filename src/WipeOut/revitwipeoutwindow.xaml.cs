@@ -429,10 +429,9 @@ public partial class RevitWipeOutWd
         // each picker handler below.
         if( WipeModels.IsChecked == false ) return;
         var ele = new ElementList( _viewModel.UiDoc );
-        ele.ShowDialog();
-        // Owner is set only after the modal ShowDialog returns, so the picker is shown without an
-        // owner. The same order is used in each picker handler below.
+        // The picker is owned by this window. The same order is used in each picker handler below.
         ele.Owner = MainWindow;
+        ele.ShowDialog();
         // Ok is read from the type, not the instance, and starts false each time a picker opens.
         // A picker closed without OK leaves any earlier list in place, or leaves it null so the
         // full collection is used.
@@ -445,8 +444,8 @@ public partial class RevitWipeOutWd
     {
         if( WipeLevels.IsChecked == false ) return;
         var ele = new LevelList( _viewModel.UiDoc );
-        ele.ShowDialog();
         ele.Owner = MainWindow;
+        ele.ShowDialog();
         if( !LevelList.Ok ) return;
         _levelIds = ele.SelectedFamiliesExtension.Select( ex => ex.Level.Id ).ToList();
     }
@@ -455,8 +454,8 @@ public partial class RevitWipeOutWd
     {
         if( WipeRevitLinks.IsChecked == false ) return;
         var ele = new LinkList( _viewModel.UiDoc );
-        ele.ShowDialog();
         ele.Owner = MainWindow;
+        ele.ShowDialog();
         if( !LinkList.Ok ) return;
         _linkIds = ele.SelectedFamiliesExtension.Select( ex => ex.LinkInstance.Id ).ToList();
     }
@@ -465,8 +464,8 @@ public partial class RevitWipeOutWd
     {
         if( WipeImports.IsChecked == false ) return;
         var ele = new ImportedList( _viewModel.UiDoc );
-        ele.ShowDialog();
         ele.Owner = MainWindow;
+        ele.ShowDialog();
         if( !ImportedList.Ok ) return;
         _importIds = ele.SelectedFamiliesExtension.Select( ex => ex.ImportInstanceEl.Id ).ToList();
     }
@@ -475,8 +474,8 @@ public partial class RevitWipeOutWd
     {
         if( WipeRoom.IsChecked == false ) return;
         var ele = new RoomList( _viewModel.UiDoc );
-        ele.ShowDialog();
         ele.Owner = MainWindow;
+        ele.ShowDialog();
         if( !RoomList.Ok ) return;
         _roomIds = ele.SelectedFamiliesExtension.Select( ex => ex.ElementDoc.Id ).ToList();
     }
@@ -485,8 +484,8 @@ public partial class RevitWipeOutWd
     {
         if( WipeImages.IsChecked == false ) return;
         var ele = new ImageList( _viewModel.UiDoc );
-        ele.ShowDialog();
         ele.Owner = MainWindow;
+        ele.ShowDialog();
         if( !ImageList.Ok ) return;
         _imageIds = ele.SelectedFamiliesExtension.Select( ex => ex.ImageInstanceEl.Id ).ToList();
     }

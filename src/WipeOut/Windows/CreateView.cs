@@ -39,8 +39,8 @@ public class CreateView
 
     }
     /// <summary>
-    /// The plan view takes the level's name, so a second call for the same level returns the view
-    /// made before.
+    /// The plan view takes the level's name, so a second call for the same level returns the floor
+    /// plan made before, not a ceiling plan of the same name.
     /// </summary>
     public ViewPlan CreateViewPlan(Document doc, Level level)
     {
@@ -48,7 +48,7 @@ public class CreateView
             .Cast<ViewFamilyType>().FirstOrDefault(v => v.ViewFamily == ViewFamily.FloorPlan)?.Id;
 
         var viewPlan = new FilteredElementCollector(doc).OfClass(typeof(ViewPlan)).Cast<ViewPlan>()
-            .FirstOrDefault(v => v.Name == level.Name);
+            .FirstOrDefault(v => v.Name == level.Name && v.ViewType == ViewType.FloorPlan);
 
         if (viewPlan != null) return viewPlan;
 

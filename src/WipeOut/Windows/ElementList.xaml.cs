@@ -34,7 +34,7 @@ namespace LanvoRo.WipeOut.Windows
             SelectAll.IsChecked = true;
 
             // Lists non-type model elements with parameters and phases that are not hidden in the
-            // active view, sorted by category name. The saved ticks are matched to this order.
+            // active view, sorted by category name.
             var elementsFlat = new FilteredElementCollector(doc)
                 .WhereElementIsNotElementType()
                 .Where(element => element.Category != null && element.Parameters.Size > 0 && element.HasPhases())
@@ -59,19 +59,19 @@ namespace LanvoRo.WipeOut.Windows
         }
         private void UnCheckedClick(object sender, RoutedEventArgs e)
         {
-            var selectedFamilies = SelectedFamiliesExtension;
-            // ToList forces the lazy Select to run so the assignments happen. The list is empty
-            // until OK is pressed.
+            var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
+            // A tick goes to every row highlighted in the grid. ToList forces the lazy Select to
+            // run so the assignments happen.
             selectedFamilies.Select(v => v.IsSelected = false).ToList();
         }
         private void CheckedClick(object sender, RoutedEventArgs e)
         {
-            var selectedFamilies = SelectedFamiliesExtension;
+            var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
             selectedFamilies.Select(v => v.IsSelected = true).ToList();
         }
         private void Click_Click(object sender, RoutedEventArgs e)
         {
-            var selectedFamilies = SelectedFamiliesExtension;
+            var selectedFamilies = AllFamiliesExtension;
             if (selectedFamilies.Any())
             {
                 SelectNone.IsChecked = false;
@@ -124,6 +124,7 @@ namespace LanvoRo.WipeOut.Windows
             var wClass = new WipeOutClass
             {
                 SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList(),
+                UniqueIds = AllFamiliesExtension.Select(ex => ex.ElementDoc.UniqueId).ToList(),
                 ProjectTitle = doc.Title
             };
             var file = JsonConvert.SerializeObject(wClass, Formatting.Indented);
@@ -138,10 +139,8 @@ namespace LanvoRo.WipeOut.Windows
             // Ticks saved under another project title are ignored.
             if (doc.Title != wClass.ProjectTitle) return;
 
-            var checkboxes = wClass.SelectedFamilies;
-            // Matched by position: if the element list changed length, Zip stops at the shorter
-            // list and the rest keep their current state.
-            AllFamiliesExtension.Zip(checkboxes, (a, b) => a.IsSelected = b).ToList();
+            // Matched by element: an element that was not saved keeps its current state.
+            wClass.RestoreTo(AllFamiliesExtension, ex => ex.ElementDoc);
         }
     }
 }

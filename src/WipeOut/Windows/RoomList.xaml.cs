@@ -30,8 +30,7 @@ public partial class RoomList : Window
         elements.Add(new FilteredElementCollector(doc).OfCategory(
             BuiltInCategory.OST_RoomSeparationLines).ToList());
         elements.Add(new FilteredElementCollector(doc).OfClass(typeof(Grid)).ToList());
-        // Row order is rooms, then separation lines, then grids, and the saved flags rely on that
-        // order.
+        // Row order is rooms, then separation lines, then grids.
         var allElements = elements.SelectMany(ids => ids).ToList();
         foreach (var e in allElements)
         {
@@ -61,20 +60,20 @@ public partial class RoomList : Window
 
     private void UnCheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = SelectedFamiliesExtension;
+        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
         // ToList forces the lazy Select to run; without it no flag is set.
         x.Select(v => v.IsSelected = false).ToList();
     }
 
     private void CheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = SelectedFamiliesExtension;
+        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
         x.Select(v => v.IsSelected = true).ToList();
     }
 
     private void Click_Click(object sender, RoutedEventArgs e)
     {
-        var x = SelectedFamiliesExtension;
+        var x = AllFamiliesExtension;
         if (x.Any()) SelectNone.IsChecked = false;
         if (x.Any(v => !v.IsSelected)) SelectAll.IsChecked = false;
         // Clears the row highlight left by clicking inside the grid.
@@ -108,8 +107,9 @@ public partial class RoomList : Window
     private void WriteJson()
     {
         var wipeOutClass = new WipeOutClass();
-        // Saves only one flag per row, by position, with no element id.
+        // Saves one flag per row, with the row's element.
         wipeOutClass.SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList();
+        wipeOutClass.UniqueIds = AllFamiliesExtension.Select(ex => ex.ElementDoc.UniqueId).ToList();
         wipeOutClass.ProjectTitle = doc.Title;
         var json = JsonConvert.SerializeObject(wipeOutClass, Newtonsoft.Json.Formatting.Indented);
 
@@ -124,10 +124,8 @@ public partial class RoomList : Window
         // Flags are reused only for a document with the same title.
         if (doc.Title == wipeOutClass.ProjectTitle)
         {
-            var selectedFamilies = wipeOutClass.SelectedFamilies;
-            // Zip pairs flags with rows by position and stops at the shorter list, so extra rows
-            // keep their state. ToList makes the assignments run.
-            AllFamiliesExtension.Zip(selectedFamilies, (ext, isSelected) => ext.IsSelected = isSelected).ToList();
+            // Flags go back to their own elements; rows not saved keep their state.
+            wipeOutClass.RestoreTo(AllFamiliesExtension, ex => ex.ElementDoc);
         }
     }
 }

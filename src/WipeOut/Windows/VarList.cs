@@ -45,8 +45,7 @@ public class VarList<T> : Window where T : Element
         Icon = AppConfig.Instance.IconWindow;
         _selectAll.IsChecked = true;
 
-        // Elements are kept in collector order with no sorting, and the saved ticks are matched
-        // to that order.
+        // Elements are kept in collector order with no sorting.
         var elements = new FilteredElementCollector(doc)
             .OfClass(typeof(T)).Cast<T>().ToList();
 
@@ -66,18 +65,18 @@ public class VarList<T> : Window where T : Element
     }
     protected void UnCheckedClick(object sender, RoutedEventArgs e)
     {
-        var selectedFamilies = SelectedFamiliesExtension;
-        // ToList forces the lazy Select to run; the list is empty until OK is pressed.
+        var selectedFamilies = _dataGrid.SelectedItems.Cast<VarExtension>();
+        // A tick goes to every row highlighted in the grid; ToList forces the lazy Select to run.
         selectedFamilies.Select(v => v.IsSelected = false).ToList();
     }
     protected void CheckedClick(object sender, RoutedEventArgs e)
     {
-        var selectedFamilies = SelectedFamiliesExtension;
+        var selectedFamilies = _dataGrid.SelectedItems.Cast<VarExtension>();
         selectedFamilies.Select(v => v.IsSelected = true).ToList();
     }
     protected void Click_Click(object sender, RoutedEventArgs e)
     {
-        var selectedFamilies = SelectedFamiliesExtension;
+        var selectedFamilies = AllFamiliesExtension;
         if (selectedFamilies.Any())
         {
             _selectNone.IsChecked = false;
@@ -120,14 +119,14 @@ public class VarList<T> : Window where T : Element
         }
     }
     /// <summary>
-    /// Writes one flag per row in list order, so the file only fits while the set and order of
-    /// elements stay the same.
+    /// Writes one flag per row, with the row's element, so each flag goes back to its own element.
     /// </summary>
     private void WriteJson()
     {
         var wClass = new WipeOutClass
         {
             SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList(),
+            UniqueIds = AllFamiliesExtension.Select(ex => ElementOf(ex).UniqueId).ToList(),
             ProjectTitle = doc.Title
         };
         var file = JsonConvert.SerializeObject(wClass, Formatting.Indented);
@@ -141,9 +140,10 @@ public class VarList<T> : Window where T : Element
 
         if (doc.Title != wClass.ProjectTitle) return;
 
-        var checkboxes = wClass.SelectedFamilies;
-        // Matched by position; Zip stops at the shorter list, so extra rows keep their current
-        // state.
-        AllFamiliesExtension.Zip(checkboxes, (a, b) => a.IsSelected = b).ToList();
+        // Matched by element: an element that was not saved keeps its current state.
+        wClass.RestoreTo(AllFamiliesExtension, ElementOf);
     }
+    // The one element a row of this picker holds
+    private static Element ElementOf(VarExtension row) =>
+        (Element)row.Level ?? (Element)row.LinkInstance ?? (Element)row.ImportInstanceEl ?? row.ImageInstanceEl;
 }

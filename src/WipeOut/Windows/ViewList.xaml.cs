@@ -11,8 +11,9 @@ namespace LanvoRo.WipeOut.Windows;
 public partial class ViewList : Window
 {
     /// <summary>
-    /// Lists section, schedule, 3D and sheet views, sorted by view type and then by name, and
-    /// restores the ticks saved for this project.
+    /// Lists the views other than section, schedule, 3D and sheet views, which have pickers of
+    /// their own, sorted by view type and then by name, and restores the ticks saved for this
+    /// project.
     /// </summary>
     public ViewList(UIDocument uiDoc)
     {
@@ -29,7 +30,7 @@ public partial class ViewList : Window
         // The true argument makes the filter exclude these four classes, not select them.
         filter = new Autodesk.Revit.DB.ElementMulticlassFilter(_filters, true);
         // Browser views, views without a name and views without a type are left out. The sort
-        // order fixes row positions, and the saved flags are matched by those positions.
+        // order fixes row positions.
         var FilteredElements = new FilteredElementCollector(doc)
             .OfClass(typeof(View))
             .WhereElementIsNotElementType()
@@ -66,20 +67,20 @@ public partial class ViewList : Window
 
     private void UnCheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = SelectedFamiliesExtension;
+        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
         // ToList forces the lazy Select to run.
         x.Select(v => v.IsSelected = false).ToList();
     }
 
     private void CheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = SelectedFamiliesExtension;
+        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
         x.Select(v => v.IsSelected = true).ToList();
     }
 
     private void Click_Click(object sender, RoutedEventArgs e)
     {
-        var x = SelectedFamiliesExtension;
+        var x = AllFamiliesExtension;
         if (x.Any()) SelectNone.IsChecked = false;
         if (x.Any(v => !v.IsSelected)) SelectAll.IsChecked = false;
         // Clears the grid's row highlight after a box is clicked.
@@ -114,8 +115,9 @@ public partial class ViewList : Window
     public void WriteJson()
     {
         var wipeOutClass = new WipeOutClass();
-        // One flag per row, stored by position.
+        // One flag per row, stored with the row's view.
         wipeOutClass.SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList();
+        wipeOutClass.UniqueIds = AllFamiliesExtension.Select(ex => ex.View.UniqueId).ToList();
         wipeOutClass.ProjectTitle = doc.Title;
         var json = JsonConvert.SerializeObject(wipeOutClass, Newtonsoft.Json.Formatting.Indented);
 
@@ -130,10 +132,8 @@ public partial class ViewList : Window
         // Reuses flags only when the document title matches the stored one.
         if (doc.Title == wipeOutClass.ProjectTitle)
         {
-            var selectedFamilies = wipeOutClass.SelectedFamilies;
-            // Pairs flags by position and stops at the shorter list. ToList forces the assignments
-            // to run.
-            AllFamiliesExtension.Zip(selectedFamilies, (ext, isSelected) => ext.IsSelected = isSelected).ToList();
+            // Flags go back to their own views; rows not saved keep their state.
+            wipeOutClass.RestoreTo(AllFamiliesExtension, ex => ex.View);
         }
     }
 }

@@ -23,8 +23,7 @@ public partial class ViewScheduleList : Window
         // Checked before any rows exist, so its handler loops over nothing.
         SelectAll.IsChecked = true;
 
-        // The collector's order sets row positions, and the saved flags are matched by those
-        // positions.
+        // The collector's order sets row positions.
         var schedules = new FilteredElementCollector(doc).OfClass(typeof(ViewSchedule)).WhereElementIsNotElementType()
             .Cast<ViewSchedule>().ToList();
         foreach (var e in schedules)
@@ -53,20 +52,20 @@ public partial class ViewScheduleList : Window
 
     private void UnCheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = SelectedFamiliesExtension;
+        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
         // ToList is needed to run the lazy Select.
         x.Select(v => v.IsSelected = false).ToList();
     }
 
     private void CheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = SelectedFamiliesExtension;
+        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
         x.Select(v => v.IsSelected = true).ToList();
     }
 
     private void Click_Click(object sender, RoutedEventArgs e)
     {
-        var x = SelectedFamiliesExtension;
+        var x = AllFamiliesExtension;
         if (x.Any()) SelectNone.IsChecked = false;
         if (x.Any(v => !v.IsSelected)) SelectAll.IsChecked = false;
         // Drops the row highlight caused by the click.
@@ -101,8 +100,9 @@ public partial class ViewScheduleList : Window
     private void WriteJson()
     {
         var wipeOutClass = new WipeOutClass();
-        // One flag per row, stored by position, with no element id.
+        // One flag per row, stored with the row's view.
         wipeOutClass.SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList();
+        wipeOutClass.UniqueIds = AllFamiliesExtension.Select(ex => ex.View.UniqueId).ToList();
         wipeOutClass.ProjectTitle = doc.Title;
         var json = JsonConvert.SerializeObject(wipeOutClass, Newtonsoft.Json.Formatting.Indented);
 
@@ -117,10 +117,8 @@ public partial class ViewScheduleList : Window
         // Saved flags apply only to a document with the same title.
         if (doc.Title == wipeOutClass.ProjectTitle)
         {
-            var selectedFamilies = wipeOutClass.SelectedFamilies;
-            // Position-based pairing stops at the shorter list. ToList forces the assignments to
-            // run.
-            AllFamiliesExtension.Zip(selectedFamilies, (ext, isSelected) => ext.IsSelected = isSelected).ToList();
+            // Flags go back to their own views; rows not saved keep their state.
+            wipeOutClass.RestoreTo(AllFamiliesExtension, ex => ex.View);
         }
     }
 }

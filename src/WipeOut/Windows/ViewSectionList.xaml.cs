@@ -66,7 +66,7 @@ namespace LanvoRo.WipeOut.Windows
 
         private void UnCheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = SelectedFamiliesExtension;
+            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
             // ToList forces the Select to run, because the assignments happen only while it is
             // enumerated.
             key.Select(v => v.IsSelected = false).ToList();
@@ -74,17 +74,17 @@ namespace LanvoRo.WipeOut.Windows
 
         private void CheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = SelectedFamiliesExtension;
+            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
             key.Select(v => v.IsSelected = true).ToList();
         }
 
         /// <summary>
-        /// A row click turns off Select none if the subset is non-empty, and Select all if any item
-        /// in it is unticked.
+        /// A row click turns off Select none if there are rows, and Select all if any row is
+        /// unticked.
         /// </summary>
         private void Click_Click(object sender, RoutedEventArgs e)
         {
-            var key = SelectedFamiliesExtension;
+            var key = AllFamiliesExtension;
             if (key.Any())
                 SelectNone.IsChecked = false;
 
@@ -128,12 +128,13 @@ namespace LanvoRo.WipeOut.Windows
         }
 
         /// <summary>
-        /// Saves one flag per row in grid order, together with the project title.
+        /// Saves one flag per row with the row's view, together with the project title.
         /// </summary>
         private void WriteJson()
         {
             WipeOutClass dataClass = new WipeOutClass();
             dataClass.SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList();
+            dataClass.UniqueIds = AllFamiliesExtension.Select(ex => ex.View.UniqueId).ToList();
             dataClass.ProjectTitle = doc.Title;
 
             var text = JsonConvert.SerializeObject(dataClass, Formatting.Indented);
@@ -142,8 +143,8 @@ namespace LanvoRo.WipeOut.Windows
         }
 
         /// <summary>
-        /// Flags are matched to rows by position only. Zip stops at the shorter list, so extra rows
-        /// keep their current state.
+        /// Flags are matched to rows by view, so a row whose view was not saved keeps its current
+        /// state.
         /// </summary>
         private void ReadJson()
         {
@@ -153,10 +154,7 @@ namespace LanvoRo.WipeOut.Windows
             // Exact title match; a file saved for another project leaves the grid as it is.
             if (doc.Title == data.ProjectTitle)
             {
-                var ptrList = data.SelectedFamilies;
-
-                // ToList forces the Zip to run, so the flags are applied here.
-                ptrList.Zip(AllFamiliesExtension, (b, a) => a.IsSelected = b).ToList();
+                data.RestoreTo(AllFamiliesExtension, ex => ex.View);
             }
         }
 
@@ -171,5 +169,20 @@ namespace LanvoRo.ThisApp
     {
         public string ProjectTitle;
         public List<bool> SelectedFamilies;
+        // The element of each flag, so the flags go back to the same elements
+        public List<string> UniqueIds;
+
+        /// <summary>
+        /// Gives each row the flag saved for its own element; a row whose element was not saved
+        /// keeps its state.
+        /// </summary>
+        public void RestoreTo(IEnumerable<LanvoRo.WipeOut.VarExtension> rows, Func<LanvoRo.WipeOut.VarExtension, Autodesk.Revit.DB.Element> element)
+        {
+            var saved = UniqueIds.Zip(SelectedFamilies, (id, flag) => (id, flag)).ToDictionary(p => p.id, p => p.flag);
+            foreach (var row in rows)
+            {
+                if (saved.TryGetValue(element(row).UniqueId, out var flag)) row.IsSelected = flag;
+            }
+        }
     }
 }

@@ -65,7 +65,7 @@ namespace LanvoRo.WipeOut.Windows
 
         private void UnCheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = SelectedFamiliesExtension;
+            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
             // ToList forces the Select to run, because the assignments happen only while it is
             // enumerated.
             key.Select(v => v.IsSelected = false).ToList();
@@ -73,17 +73,17 @@ namespace LanvoRo.WipeOut.Windows
 
         private void CheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = SelectedFamiliesExtension;
+            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
             key.Select(v => v.IsSelected = true).ToList();
         }
 
         /// <summary>
-        /// A row click turns off Select none if the subset is non-empty, and Select all if any item
-        /// in it is unticked.
+        /// A row click turns off Select none if there are rows, and Select all if any row is
+        /// unticked.
         /// </summary>
         private void Click_Click(object sender, RoutedEventArgs e)
         {
-            var key = SelectedFamiliesExtension;
+            var key = AllFamiliesExtension;
             if (key.Any())
                 SelectNone.IsChecked = false;
 
@@ -127,12 +127,13 @@ namespace LanvoRo.WipeOut.Windows
         }
 
         /// <summary>
-        /// Saves one flag per row in grid order, together with the project title.
+        /// Saves one flag per row with the row's view, together with the project title.
         /// </summary>
         public void WriteJson()
         {
             LanvoRo.ThisApp.WipeOutClass dataClass = new LanvoRo.ThisApp.WipeOutClass();
             dataClass.SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList();
+            dataClass.UniqueIds = AllFamiliesExtension.Select(ex => ex.View.UniqueId).ToList();
             dataClass.ProjectTitle = doc.Title;
 
             var text = Newtonsoft.Json.JsonConvert.SerializeObject(dataClass, Newtonsoft.Json.Formatting.Indented);
@@ -141,8 +142,8 @@ namespace LanvoRo.WipeOut.Windows
         }
 
         /// <summary>
-        /// Flags are matched to rows by position only. Zip stops at the shorter list, so extra rows
-        /// keep their current state.
+        /// Flags are matched to rows by view, so a row whose view was not saved keeps its current
+        /// state.
         /// </summary>
         public void ReadJson()
         {
@@ -152,10 +153,7 @@ namespace LanvoRo.WipeOut.Windows
             // Exact title match; a file saved for another project leaves the grid as it is.
             if (doc.Title == data.ProjectTitle)
             {
-                var ptrList = data.SelectedFamilies;
-
-                // ToList forces the Zip to run, so the flags are applied here.
-                ptrList.Zip(AllFamiliesExtension, (b, a) => a.IsSelected = b).ToList();
+                data.RestoreTo(AllFamiliesExtension, ex => ex.View);
             }
         }
     }

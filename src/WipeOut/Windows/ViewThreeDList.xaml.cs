@@ -69,23 +69,23 @@ namespace LanvoRo.WipeOut.Windows
 
         private void UnCheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = SelectedFamiliesExtension;
+            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
             key.Select(v => v.IsSelected = false).ToList();
         }
 
         private void CheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = SelectedFamiliesExtension;
+            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
             key.Select(v => v.IsSelected = true).ToList();
         }
 
         /// <summary>
-        /// A row click turns off Select none if the subset is non-empty, and Select all if any item
-        /// in it is unticked.
+        /// A row click turns off Select none if there are rows, and Select all if any row is
+        /// unticked.
         /// </summary>
         private void Click_Click(object sender, RoutedEventArgs e)
         {
-            var key = SelectedFamiliesExtension;
+            var key = AllFamiliesExtension;
             if (key.Any())
                 SelectNone.IsChecked = false;
 
@@ -129,12 +129,13 @@ namespace LanvoRo.WipeOut.Windows
         }
 
         /// <summary>
-        /// Saves one flag per row in grid order, together with the project title.
+        /// Saves one flag per row with the row's view, together with the project title.
         /// </summary>
         private void WriteJson()
         {
             WipeOutClass dataClass = new WipeOutClass();
             dataClass.SelectedFamilies = AllFamiliesExtension.Select(ex => ex.IsSelected).ToList();
+            dataClass.UniqueIds = AllFamiliesExtension.Select(ex => ex.View.UniqueId).ToList();
             dataClass.ProjectTitle = doc.Title;
 
             var text = JsonConvert.SerializeObject(dataClass, Formatting.Indented);
@@ -143,8 +144,8 @@ namespace LanvoRo.WipeOut.Windows
         }
 
         /// <summary>
-        /// Flags are matched to rows by position only. Zip stops at the shorter list, so extra rows
-        /// keep their current state.
+        /// Flags are matched to rows by view, so a row whose view was not saved keeps its current
+        /// state.
         /// </summary>
         private void ReadJson()
         {
@@ -153,10 +154,7 @@ namespace LanvoRo.WipeOut.Windows
             data = JsonConvert.DeserializeObject<WipeOutClass>(json);
             if (doc.Title == data.ProjectTitle)
             {
-                var ptrList = data.SelectedFamilies;
-
-                // ToList forces the Zip to run, so the flags are applied here.
-                ptrList.Zip(AllFamiliesExtension, (b, a) => a.IsSelected = b).ToList();
+                data.RestoreTo(AllFamiliesExtension, ex => ex.View);
             }
         }
 

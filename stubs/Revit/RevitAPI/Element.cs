@@ -76,6 +76,7 @@ namespace Autodesk.Revit.DB
         private ElementId _typeId = ElementId.InvalidElementId;
 
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
+        public string UniqueId { get; } = Guid.NewGuid().ToString();
         public Document Document { get; internal set; }
         public virtual string Name { get; set; } = string.Empty;
         public virtual Category Category { get; set; }
