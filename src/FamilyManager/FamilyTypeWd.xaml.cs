@@ -72,8 +72,8 @@ namespace LanvoRo.FamilyManager
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // Takes a snapshot of the types first, so the grid row index of each type can be
-            // matched while the bound collection is rebuilt below.
+            // Takes a snapshot of the types first, so each type's grid row can be found while the
+            // bound collection is rebuilt below.
             List<FamilySymbol> extensions = FamilySymbolExtensions.Select(ex => ex.FamilySymbol).ToList();
             FamilySymbolExtensions = new ObservableCollection<FamilyExtension>();
             using (Transaction renameFam = new Transaction(_doc))
@@ -83,9 +83,8 @@ namespace LanvoRo.FamilyManager
                 {
                     try
                     {
-                        // The row index must match the grid order, so the list and the grid must
-                        // not be re-sorted. IndexOf finds the first equal entry.
-                        int index = extensions.IndexOf(fSym);
+                        // The type's row in the grid's own order, which sorting changes.
+                        int index = FamilyFiles.Items.IndexOf(FamilyFiles.Items.Cast<FamilyExtension>().First(ex => ex.FamilySymbol == fSym));
                         // Reads the text the user typed in the cell, not the bound Name. The
                         // binding is OneWay, so edits reach the model only through this read.
                         TextBox oldName = FamilyFiles.GetCellValue(index, 0, "FlName") as TextBox;
@@ -123,9 +122,10 @@ namespace LanvoRo.FamilyManager
                     catch (Exception exception)
                     {
                         // One failed rename rolls back every rename made earlier in this
-                        // transaction, so the batch is all or nothing.
+                        // transaction, so the batch is all or nothing, and the grid's rows stay.
                         MyMsgBox.Show("Can not rename family " + fSym.Name + "\n" + exception.Message, "LanvoRo Notification!", MessageBoxButton.OK, MessageBoxImage.None);
                         renameFam.RollBack();
+                        FamilySymbolExtensions = (ObservableCollection<FamilyExtension>)FamilyFiles.ItemsSource;
                         return;
                     }
                 }
@@ -206,9 +206,7 @@ namespace LanvoRo.FamilyManager
                 Button b = (Button)sender;
 
                 DataGridRow row1 = b.GetParent<DataGridRow>();
-                int index = FamilyFiles.Items.IndexOf(row1.Item);
-                // This assumes the grid's item order equals the collection order.
-                FamilyExtension fe = FamilySymbolExtensions[index];
+                FamilyExtension fe = (FamilyExtension)row1.Item;
                 famEx.Add(fe);
             }
             else

@@ -87,7 +87,8 @@ namespace LanvoRo.FamilyManager
                         // carries on. The transaction still commits the other renames.
                         try
                         {
-                            int index = famFamily.IndexOf(fSym);
+                            // The family's row in the grid's own order, which sorting changes.
+                            int index = FamilyFiles.Items.IndexOf(FamilyFiles.Items.Cast<FamilyExtension>().First(ex => ex.Family == fSym));
                             System.Windows.Controls.TextBox oldName = FamilyFiles.GetCellValue(index, 0, "FlName") as System.Windows.Controls.TextBox;
                             string familyOldName = oldName.Text;
 

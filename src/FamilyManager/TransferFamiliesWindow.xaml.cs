@@ -75,15 +75,14 @@ namespace LanvoRo.FamilyManager
         private void DuplicateBtn_OnClick(object sender, RoutedEventArgs e)
         {
             var waitingWd = new WaitingWindow();
+            Document documentFamily = null;
             try
             {
                 MainWindow.Topmost = false;
                 waitingWd.Show();
 
-                // Fewer than two selected rows means the row that owns the clicked button is used.
-                // Its position in the grid's Items is used as an index into AllFamiliesTransfer,
-                // so the grid order must match the collection order. With no owning row, IndexOf
-                // gives -1.
+                // Fewer than two selected rows means the row that owns the clicked button is used,
+                // or the selected row when no row owns it.
                 var listSelectedExtensions = CreateSelectedExtensions(sender);
                 foreach (var ex in listSelectedExtensions)
                 {
@@ -91,7 +90,7 @@ namespace LanvoRo.FamilyManager
                     // loop counts as a taken name.
                     var families = new FilteredElementCollector(_viewModel.Doc).OfClass(typeof(Family))
                         .WhereElementIsNotElementType().Cast<Family>().ToList();
-                    var documentFamily = _viewModel.Doc.EditFamily(ex.Family);
+                    documentFamily = _viewModel.Doc.EditFamily(ex.Family);
                     var name = ex.Name;
                     var familyPath = documentFamily.PathName;
                     // With "A_Dup0" and "A_Dup1" already present, the loop tries Dup0, Dup1, Dup2
@@ -99,7 +98,9 @@ namespace LanvoRo.FamilyManager
                     // built before the index is raised.
                     var index = 0;
                     var newName = $"{name}_Dup{index}";
-                    while (families.Any(fa => fa.Name == newName))
+                    // A name whose file already sits beside the family is taken too.
+                    while (families.Any(fa => fa.Name == newName)
+                           || familyPath.Any() && File.Exists(Path.Combine(Path.GetDirectoryName(familyPath), newName + ".rfa")))
                     {
                         newName = $"{name}_Dup{index}";
                         index++;
@@ -115,8 +116,8 @@ namespace LanvoRo.FamilyManager
                     {
                         folder = Path.GetDirectoryName(familyPath);
                         var savePath = $@"{folder}\{newName}";
-                        // SaveAs does not overwrite here, so any earlier file with that name is
-                        // removed first.
+                        // SaveAs does not overwrite here. The name is free in that folder, so this
+                        // removes no file of the user's.
                         if (File.Exists(savePath)) File.Delete(savePath);
                         documentFamily.SaveAs(savePath);
                     }
@@ -130,6 +131,7 @@ namespace LanvoRo.FamilyManager
                     // renamed file adds a new family instead of reloading the original.
                     var family = documentFamily.LoadFamily(_viewModel.Doc);
                     documentFamily.Close(false);
+                    documentFamily = null;
                     // The saved file is only an intermediate step and is removed after loading;
                     // the project keeps its own copy. With no path, folder stays null and this
                     // checks a root-relative path.
@@ -145,6 +147,8 @@ namespace LanvoRo.FamilyManager
             }
             catch (Exception exception)
             {
+                // A family left open by a failed save or load is closed unsaved.
+                documentFamily?.Close(false);
                 new ShowError(exception);
             }
             finally
@@ -260,10 +264,9 @@ namespace LanvoRo.FamilyManager
             if (selectedItemsList.Count < 2)
             {
                 var row = (sender as System.Windows.Controls.Button)?.GetParent<DataGridRow>();
-                // A null item is not found, so the index here becomes -1.
-                var index = FamiliesDataGrid.Items.IndexOf(row?.Item); //отримали індекс клітинки
-                var selected = _viewModel.AllFamiliesTransfer[index];
-                listSelectedExtensions.Add(selected);
+                // A toolbar button sits in no row, so the one selected row is used, if any.
+                var selected = (FamilyExtension)(row?.Item ?? FamiliesDataGrid.SelectedItem);
+                if (selected != null) listSelectedExtensions.Add(selected);
             }
             else
             {
@@ -480,13 +483,11 @@ namespace LanvoRo.FamilyManager
                         try
                         {
                             // Annotation families and "Profiles" families are skipped but still
-                            // advance the progress. They are also counted in emptyFamCount, so the
-                            // final "Empty Families" figure is value minus skipped. For example,
-                            // 10 families with 3 skipped reports 7.
+                            // advance the progress. emptyFamCount counts only the families deleted
+                            // below.
                             if (exFam.FamilyCategory.CategoryType == CategoryType.Annotation)
                             {
                                 value++;
-                                emptyFamCount++;
                                 _viewModel.Percent = value / ProgressWindow.Maximum * 100d;
                                 // The loop runs on the UI thread. Invoking at Background priority
                                 // lets the bar and percent text repaint between families.
@@ -499,7 +500,6 @@ namespace LanvoRo.FamilyManager
                             if (family.FamilyCategory.Name == "Profiles")
                             {
                                 value++;
-                                emptyFamCount++;
                                 _viewModel.Percent = value / ProgressWindow.Maximum * 100d;
                                 ProgressWindow.Dispatcher.Invoke(() => ProgressWindow.Value = value, DispatcherPriority.Background);
                                 LinkValue(value);
@@ -528,6 +528,7 @@ namespace LanvoRo.FamilyManager
                             if (exFam.Family != null && exFam.Count == 0)
                             {
                                 _viewModel.Doc.Delete(exFam.Family.Id);
+                                emptyFamCount++;
                             }
                         }
                         catch (Exception)
@@ -549,7 +550,7 @@ namespace LanvoRo.FamilyManager
                     _viewModel.GetFamiliesExtension();
                     _viewModel.AllFamiliesTransfer.Clear();
                     MyMsgBox.Show(
-                        $"Successfully Purge:\n\n{purgeCount} Unused Types\n-----\n{value - emptyFamCount} Empty Families ♥" +
+                        $"Successfully Purge:\n\n{purgeCount} Unused Types\n-----\n{emptyFamCount} Empty Families ♥" +
                         "\n-----\nProject Families is reloaded",
                         MainWindow.Title, MessageBoxButton.OK, MessageBoxImage.Information);
                 }
@@ -573,7 +574,7 @@ namespace LanvoRo.FamilyManager
             try
             {
                 var row = GetParent<DataGridRow>(sender as Button);
-                var index = FamiliesDataGrid.Items.IndexOf(row?.Item); //отримали індекс клітинки
+                var index = _viewModel.AllFamiliesTransfer.IndexOf((FamilyExtension)row?.Item); //отримали індекс клітинки
                 var isolated = _viewModel.IsolateFamily(index);
                 HidePanel_OnClick();
                 _isolateRunning = true;
@@ -610,8 +611,7 @@ namespace LanvoRo.FamilyManager
             try
             {
                 var row = GetParent<DataGridRow>(sender as Button);
-                var index = FamiliesDataGrid.Items.IndexOf(row?.Item); //отримали індекс клітинки
-                var selected = _viewModel.AllFamiliesTransfer[index];
+                var selected = (FamilyExtension)row?.Item;
 
                 // EditFamily cannot open an in-place family, so those show the same details
                 // without a path.
