@@ -91,10 +91,9 @@ namespace LanvoRo.AutoSave {
                     ReadJson();
 
                     // Revit's API is only called on its own thread, the window's dispatcher thread.
-                    var docs = Dispatcher.Invoke(() => _app.Documents);
                     // With no open documents the loop polls every second and does not wait a full
                     // interval.
-                    if (Dispatcher.Invoke(() => docs.IsEmpty)) {
+                    if (Dispatcher.Invoke(() => _app.Documents.IsEmpty)) {
                         await Task.Delay(1000, cancellationToken); // Ensuring the task is cancellable
                         continue;
                     }

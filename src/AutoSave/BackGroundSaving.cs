@@ -39,12 +39,10 @@ namespace LanvoRo.AutoSave {
             const string command = "CustomCtrl_%CustomCtrl_%LanvoRo%AutoSave%AutoSave";
             // This runs on a worker thread, so each call to Revit's API is made on its own thread.
             var postableCommandId = _dispatcher.Invoke(() => RevitCommandId.LookupCommandId(command));
-            var docs = _dispatcher.Invoke(() => UiApp.Application.Documents);
             // The add-in command is posted only after at least one document is open, checking once
             // per second.
-            while (_dispatcher.Invoke(() => docs.IsEmpty)) {
+            while (_dispatcher.Invoke(() => UiApp.Application.Documents.IsEmpty)) {
                 Thread.Sleep(1000);
-                docs = _dispatcher.Invoke(() => UiApp.Application.Documents);
             }
 
             // Waits one more second after a document appears before posting the command.
