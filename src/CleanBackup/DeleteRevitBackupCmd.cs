@@ -18,12 +18,12 @@ namespace LanvoRo.CleanBackup
     {
         protected override Result ExecuteCommand(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            if (!new BrownSavePath().BrownFolder()) return Result.Cancelled;
+            if (!new BrowseSavePath().BrowseFolder()) return Result.Cancelled;
 
-            List<string> backups = AutoCleanUp.FindNumberedBackups(BrownSavePath.FolderPathX, SearchOption.AllDirectories);
+            List<string> backups = AutoCleanUp.FindNumberedBackups(BrowseSavePath.FolderPathX, SearchOption.AllDirectories);
             if (backups.Count == 0)
             {
-                MyMsgBox.Show("No backup files found in:\n" + BrownSavePath.FolderPathX, "LanvoRo Notification!");
+                MyMsgBox.Show("No backup files found in:\n" + BrowseSavePath.FolderPathX, "LanvoRo Notification!");
                 return Result.Succeeded;
             }
 

@@ -133,7 +133,7 @@ namespace LanvoRo.Exceptions
 
         private void AddProjectBtn(object sender, RoutedEventArgs e)
         {
-            bool check = new BrownSavePath().BrownOpenRevitFiles();
+            bool check = new BrowseSavePath().BrowseOpenRevitFiles();
             if (check)
             {
 
@@ -146,7 +146,7 @@ namespace LanvoRo.Exceptions
                     if (DocPaths == null) DocPaths = new List<string>();
                     // Only file names without extension are kept, so two files of the same name in
                     // different folders become one entry.
-                    var d = BrownSavePath.PathXs.Select(Path.GetFileNameWithoutExtension).ToList();
+                    var d = BrowseSavePath.PathXs.Select(Path.GetFileNameWithoutExtension).ToList();
 
                     // No duplicate check: adding a project already listed stores its name twice.
                     DocPaths.AddRange(d.ToList());

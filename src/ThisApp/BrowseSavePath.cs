@@ -5,14 +5,14 @@ using Ookii.Dialogs.Wpf;
 
 namespace LanvoRo.ThisApp
 {
-    public class BrownSavePath
+    public class BrowseSavePath
     {
         /// <summary>
         /// The default path.
         /// </summary>
         public static string PathX { set; get; }
 
-        public bool BrownSavePathX(bool checkExist, string fileName)
+        public bool BrowseSavePathX(bool checkExist, string fileName)
         {
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             // GetTempPath already ends in a separator, so this gives a doubled backslash.
@@ -41,7 +41,7 @@ namespace LanvoRo.ThisApp
             else return false;
         }
         
-        public bool BrownOpenRevitFiles()
+        public bool BrowseOpenRevitFiles()
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
             string folderAppPath = Path.GetTempPath() + "\\FQUL";
@@ -66,7 +66,7 @@ namespace LanvoRo.ThisApp
         /// </summary>
         public static string[] PathXs { set; get; } = new string[]{};
 
-        public bool BrownOpenPathX(bool multiFiles)
+        public bool BrowseOpenPathX(bool multiFiles)
         {
             OpenFileDialog openFileDialogFamily = new OpenFileDialog();
             string folderAppPath = Path.GetTempPath() + "\\FQUL";
@@ -98,7 +98,7 @@ namespace LanvoRo.ThisApp
         /// </summary>
         public static string FolderPathX { set; get; }
 
-        public bool BrownFolder()
+        public bool BrowseFolder()
         {
 
             VistaFolderBrowserDialog vistaFolderBrowserDialog = new VistaFolderBrowserDialog();
