@@ -213,8 +213,7 @@ namespace LanvoRo.AutoSave {
             var postableCommandId = Autodesk.Revit.UI.RevitCommandId.LookupPostableCommandId(saveFileCommandId);
             // Save can only be posted when Revit allows it. Otherwise a dialog is shown and false
             // is returned.
-            bool cAPIPostCommand = UiApp.CanPostCommand(postableCommandId);
-            if (cAPIPostCommand) {
+            if (UiApp.CanPostCommand(postableCommandId)) {
                 UiApp.PostCommand(postableCommandId);
                 return true;
             }
@@ -371,8 +370,7 @@ namespace LanvoRo.AutoSave {
         private void ReadRunBgStt() {
             try {
                 string dataJson = File.ReadAllText(AppConfig.Instance.Paths.BgRunning);
-                BackgroundRuning data = new BackgroundRuning();
-                data = JsonConvert.DeserializeObject<BackgroundRuning>(dataJson);
+                BackgroundRuning data = JsonConvert.DeserializeObject<BackgroundRuning>(dataJson);
                 _newBgRun = data.NewBgRun;
                 _isAutoRunning = data.IsAutoRunning;
             }

@@ -28,11 +28,11 @@ namespace LanvoRo.AutoSave {
             UiApp = uiapp;
             App = uiapp.Application;
             var bw = new BackgroundWorker();
-            bw.DoWork += RunProjectLock;
+            bw.DoWork += PostAutoSaveWhenDocumentOpens;
             bw.RunWorkerAsync();
         }
 
-        void RunProjectLock(object sender, DoWorkEventArgs e) {
+        void PostAutoSaveWhenDocumentOpens(object sender, DoWorkEventArgs e) {
             // The flag is read once from settings at construction, and a later change has no
             // effect on this run.
             if (!_autoSaveBool) return;
@@ -52,9 +52,8 @@ namespace LanvoRo.AutoSave {
 
         public void ReadJson() {
             try {
-                string dataJson = File.ReadAllText(Path.Combine(AppConfig.Instance.Paths.Settings));
-                var data = new AutoSaveJsonClass();
-                data = JsonConvert.DeserializeObject<AutoSaveJsonClass>(dataJson);
+                string dataJson = File.ReadAllText(AppConfig.Instance.Paths.Settings);
+                var data = JsonConvert.DeserializeObject<AutoSaveJsonClass>(dataJson);
                 _autoSaveBool = data.AutoSave;
                 _minuteTime = data.MinuteTime;
             }

@@ -68,15 +68,15 @@ namespace LanvoRo.Exceptions
         {
             try
             {
-                List<ProjectList> deleteProject = CreateSelectedExtensions(sender);
+                List<ProjectList> deleteProject = GetSelectedProjects(sender);
                 // Only multi-row deletes ask for confirmation; a single project is removed at
                 // once.
                 if (deleteProject.Count > 1)
                 {
-                    MessageBoxResult s = MyMsgBox.Show($"Delete {deleteProject.Count} projects?",
+                    MessageBoxResult answer = MyMsgBox.Show($"Delete {deleteProject.Count} projects?",
                         "",
                         MessageBoxButton.YesNo, MessageBoxImage.Question);
-                    if (s == MessageBoxResult.No) return;
+                    if (answer == MessageBoxResult.No) return;
                 }
 
                 foreach (ProjectList projectList in deleteProject)
@@ -89,7 +89,7 @@ namespace LanvoRo.Exceptions
 
                 ProjectData.ItemsSource = Projects;
                 
-                ManhLucky();
+                WriteJson();
             }
             catch (Exception exception)
             {
@@ -99,7 +99,7 @@ namespace LanvoRo.Exceptions
             }
         }
 
-        private List<ProjectList> CreateSelectedExtensions(object sender)
+        private List<ProjectList> GetSelectedProjects(object sender)
         {
             var selectedItems = ProjectData.SelectedItems;
             List<ProjectList> selectedProjects = new List<ProjectList>();
@@ -146,16 +146,16 @@ namespace LanvoRo.Exceptions
                     if (DocPaths == null) DocPaths = new List<string>();
                     // Only file names without extension are kept, so two files of the same name in
                     // different folders become one entry.
-                    var d = BrowseSavePath.PathXs.Select(Path.GetFileNameWithoutExtension).ToList();
+                    var projectNames = BrowseSavePath.PathXs.Select(Path.GetFileNameWithoutExtension).ToList();
 
                     // No duplicate check: adding a project already listed stores its name twice.
-                    DocPaths.AddRange(d.ToList());
+                    DocPaths.AddRange(projectNames);
                     Projects.Clear();
 
                     foreach (string t in DocPaths)
-                        Projects.Add(new ProjectList((t)));
+                        Projects.Add(new ProjectList(t));
                     ProjectData.ItemsSource = Projects;
-                    ManhLucky();
+                    WriteJson();
                     Note.Visibility = Visibility.Visible;
 
                 }
@@ -179,7 +179,7 @@ namespace LanvoRo.Exceptions
            
         }
 
-        public void ManhLucky()
+        public void WriteJson()
         {
             var temp = new ExceptionProjects() { DocPaths = DocPaths };
             string json = JsonConvert.SerializeObject(temp, Formatting.Indented);
@@ -192,8 +192,7 @@ namespace LanvoRo.Exceptions
             try
             {
                 string jsonData = File.ReadAllText(Path.Combine(AppConfig.Instance.Paths.AppFolderPath, jsonFile));
-                ExceptionProjects temp = new ExceptionProjects();
-                temp = JsonConvert.DeserializeObject<ExceptionProjects>(jsonData);
+                ExceptionProjects temp = JsonConvert.DeserializeObject<ExceptionProjects>(jsonData);
                 // If the file is missing or unreadable, the exception is swallowed and DocPaths
                 // keeps its previous value, which is null on first open.
                 DocPaths = temp.DocPaths;
@@ -207,7 +206,7 @@ namespace LanvoRo.Exceptions
         {
             // Saving on close persists the list even if no button was used; with DocPaths null
             // this writes a null list.
-            ManhLucky();
+            WriteJson();
         }
     }
 

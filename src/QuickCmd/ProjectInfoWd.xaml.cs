@@ -52,7 +52,7 @@ namespace LanvoRo.QuickCmd
         /// </summary>
         private string GetCentralServerPath(Document doc)
         {
-            string centralServerPath = $"<None>";
+            string centralServerPath = "<None>";
 
             if(doc.IsWorkshared)
             {

@@ -43,11 +43,11 @@ namespace LanvoRo.QuickCmd
             UIDocument uidoc = uiapp.ActiveUIDocument;
             Document doc = uidoc.Document;
 
-            // Settings must be read before ReadText, which builds the progress text from
+            // Settings must be read before BuildGuideText, which builds the progress text from
             // MinuteTime and AutoSync.
             ReadJson();
             ReadRunBgStt();
-            ReadText(doc);
+            BuildGuideText(doc);
 
             try
             {
@@ -153,7 +153,7 @@ namespace LanvoRo.QuickCmd
             }
         }
 
-        private void ReadText(Document doc)
+        private void BuildGuideText(Document doc)
         {
             // Example with MinuteTime 15 and only AutoSave: "(15M)-AUTOSAVE..." followed by the
             // local path on the next line.
@@ -216,8 +216,7 @@ namespace LanvoRo.QuickCmd
             try
             {
                 string json = File.ReadAllText(AppConfig.Instance.Paths.Settings);
-                AutoSaveJsonClass settings = new AutoSaveJsonClass();
-                settings = JsonConvert.DeserializeObject<AutoSaveJsonClass>(json);
+                AutoSaveJsonClass settings = JsonConvert.DeserializeObject<AutoSaveJsonClass>(json);
 
                 this.AutoSave = settings.AutoSave;
                 CustomExt = settings.CustomExt;
@@ -256,8 +255,7 @@ namespace LanvoRo.QuickCmd
             try
             {
                 string json = File.ReadAllText(AppConfig.Instance.Paths.BgRunning);
-                BackgroundRuning bgRunning = new BackgroundRuning();
-                bgRunning = JsonConvert.DeserializeObject<BackgroundRuning>(json);
+                BackgroundRuning bgRunning = JsonConvert.DeserializeObject<BackgroundRuning>(json);
 
                 _newBgRun = bgRunning.NewBgRun;
                 _isAutoRunning = bgRunning.IsAutoRunning;

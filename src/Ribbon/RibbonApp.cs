@@ -32,15 +32,15 @@ namespace LanvoRo.Ribbon
         {
             // Runs before the UIApplication exists. WriteAllText does not create folders, so
             // AppFolderPath must already exist or this throws.
-            EvvaliaVuiVe();
+            ResetRunBgStt();
             _app = sender as ApplicationServices;
             // Sender is the Revit Application. A UIApplication is built from it only once Revit
             // has finished initializing.
             _uiapp = new UIApplication(_app);
-            var setBg = new BackGroundSaving(_uiapp);
+            new BackGroundSaving(_uiapp);
         }
 
-        private void EvvaliaVuiVe()
+        private void ResetRunBgStt()
         {
             //Thiết lập để app có thể chay ngầm
             var backgroundRunning = new ThisApp.BackgroundRuning {NewBgRun = false};

@@ -41,13 +41,13 @@ namespace LanvoRo.Ribbon
             // Path.Combine returns the second argument unchanged when it is rooted, so the result
             // is still this path.
             string thisAssemblyPath = Path.Combine(AppConfig.Instance.DllFolder, AppConfig.Instance.AppName + ".dll");
-            PushButtonData btCmd2 = ribbonUtils.CreatePushButtonData("AutoSave", "Auto-Save", thisAssemblyPath, "LanvoRo.AutoSave.AutoSaveCmd", "AutoSave Icon.png", "Run auto save Revit project", AppConfig.Instance.HelperPath);
-            panel1.AddItem(btCmd2);
-            PushButtonData btCmd3 = ribbonUtils.CreatePushButtonData("AtsSettings", "Timer Settings", thisAssemblyPath, "LanvoRo.WPF.GeneralSettingsCmd", "GeneralSettings.png", "Settings of timer box", AppConfig.Instance.HelperPath);
-            panel1.AddItem(btCmd3);
+            PushButtonData btnAutoSave = ribbonUtils.CreatePushButtonData("AutoSave", "Auto-Save", thisAssemblyPath, "LanvoRo.AutoSave.AutoSaveCmd", "AutoSave Icon.png", "Run auto save Revit project", AppConfig.Instance.HelperPath);
+            panel1.AddItem(btnAutoSave);
+            PushButtonData btnTimerSettings = ribbonUtils.CreatePushButtonData("AtsSettings", "Timer Settings", thisAssemblyPath, "LanvoRo.WPF.GeneralSettingsCmd", "GeneralSettings.png", "Settings of timer box", AppConfig.Instance.HelperPath);
+            panel1.AddItem(btnTimerSettings);
 
-            PushButtonData btCmd9 = ribbonUtils.CreatePushButtonData("CleanBackup", "Backup Cleaner", thisAssemblyPath, "LanvoRo.CleanBackup.DeleteRevitBackupCmd", "CleanFile.png", "Clean your saved files", AppConfig.Instance.HelperPath);
-            panel2.AddItem(btCmd9);
+            PushButtonData btnCleanBackup = ribbonUtils.CreatePushButtonData("CleanBackup", "Backup Cleaner", thisAssemblyPath, "LanvoRo.CleanBackup.DeleteRevitBackupCmd", "CleanFile.png", "Clean your saved files", AppConfig.Instance.HelperPath);
+            panel2.AddItem(btnCleanBackup);
 
             PulldownButton pulldownWipeOut = ribbonUtils.CreatePulldownButton(panel2, "WipeOutRb", "Wipe-Out", "Clear and clean all visible elements in your project!", "WipeOutIcon 32x32.png");
             PushButtonData btnWipeOutEle = ribbonUtils.CreatePushButtonData("WipeOutEle", "Wipe-Out Elements", thisAssemblyPath, "LanvoRo.WipeOut.RevitWipeOutCmd", "WipeOutIcon 32x32.png", "Clear and clean all visible elements in your project!", AppConfig.Instance.HelperPath);
@@ -66,8 +66,8 @@ namespace LanvoRo.Ribbon
             // that from stopping the rest of the ribbon setup.
             try
             {
-                PushButtonData btCmd11 = ribbonUtils.CreatePushButtonData("InformationLanvoRo3", "Support", thisAssemblyPath, "LanvoRo.LicenseManager.AboutWindowCmd", "AboutMe32x32.png", "Information");
-                aboutRibbon.AddItem(btCmd11);
+                PushButtonData btnSupport = ribbonUtils.CreatePushButtonData("InformationLanvoRo3", "Support", thisAssemblyPath, "LanvoRo.LicenseManager.AboutWindowCmd", "AboutMe32x32.png", "Information");
+                aboutRibbon.AddItem(btnSupport);
 
 
             }
@@ -77,8 +77,8 @@ namespace LanvoRo.Ribbon
 
             // The internal name "QuickCommand" on the About panel forms part of the command id
             // that SaveCommand posts, so renaming either side breaks that post.
-            PushButtonData btCmd30 = ribbonUtils.CreatePushButtonData("QuickCommand", "Project Info", thisAssemblyPath, "LanvoRo.QuickCmd.QuickSaveCmd", "exceptions.png", "Project Information");
-            aboutRibbon.AddItem(btCmd30);
+            PushButtonData btnProjectInfo = ribbonUtils.CreatePushButtonData("QuickCommand", "Project Info", thisAssemblyPath, "LanvoRo.QuickCmd.QuickSaveCmd", "exceptions.png", "Project Information");
+            aboutRibbon.AddItem(btnProjectInfo);
 
         }
 
@@ -181,7 +181,7 @@ namespace LanvoRo.Ribbon
             // Set contextual help if provided
             SetContextualHelp(pulldownButtonData, helperPath, linkYoutube);
 
-            return (pulldownButtonData);
+            return pulldownButtonData;
         }
 
         public PulldownButton CreatePulldownButton(RibbonPanel ribbonPanel, string name, string displayName, string tooltip, string imageName, string tooltipImageName = null, string helperPath = null, string linkYoutube = null)

@@ -16,10 +16,9 @@ namespace LanvoRo.ThisApp
         public AutoCloseProgressWd()
         {
             InitializeComponent();
-            var width = SystemParameters.PrimaryScreenWidth;
             // Stretches the panel to the primary screen's width in device-independent units. Other
             // monitors are not taken into account.
-            TextRunning.Width = width;
+            TextRunning.Width = SystemParameters.PrimaryScreenWidth;
         }
 
         private void Timer_Tick(object sender, EventArgs e)
