@@ -10,6 +10,6 @@ namespace LanvoRo.CustomMn
         /// <summary>
         /// Feet to millimetres, the unit the level label prints.
         /// </summary>
-        public static double FeetToMeter(this double feet) => feet * MmPerFoot;
+        public static double FeetToMm(this double feet) => feet * MmPerFoot;
     }
 }

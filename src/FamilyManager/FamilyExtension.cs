@@ -56,7 +56,7 @@ namespace LanvoRo.FamilyManager
 
         public Category FamilyCategory{ get;set; }
         public string CategoryName { get; set; }
-        public string Image2 { get; set; }
+        public string ImageInfo { get; set; }
 
         public string Image
         {
@@ -158,7 +158,7 @@ namespace LanvoRo.FamilyManager
 
             Count = allFamInsIds.Count;
             Image = System.IO.Path.Combine(AppConfig.Instance.ImageFolder, "icons8-closed-eye-50.png");
-            Image2 = System.IO.Path.Combine(AppConfig.Instance.ImageFolder, "icons8-information-48.png");
+            ImageInfo = System.IO.Path.Combine(AppConfig.Instance.ImageFolder, "icons8-information-48.png");
             ImageType = System.IO.Path.Combine(AppConfig.Instance.ImageFolder, "type-24.png");
             ImageDup = System.IO.Path.Combine(AppConfig.Instance.ImageFolder, "clone-figure-32.png");
             ImageDel = System.IO.Path.Combine(AppConfig.Instance.ImageFolder, "remove-32.png");
@@ -188,12 +188,12 @@ namespace LanvoRo.FamilyManager
                 ColorFg = new SolidColorBrush(Colors.DarkGreen);
             }
 
-            List<FamilyInstance> allFamInsInAcivView =
+            List<FamilyInstance> allFamInsInActiveView =
                 new FilteredElementCollector(doc, doc.ActiveView.Id)
                     .OfClass(typeof(FamilyInstance))
                     .Cast<FamilyInstance>().ToList();
 
-            List<ElementId> allFamIns = allFamInsInAcivView.Select(ins => ins.GetTypeId()).Where(id => ftIds.Contains(id)).ToList();
+            List<ElementId> allFamIns = allFamInsInActiveView.Select(ins => ins.GetTypeId()).Where(id => ftIds.Contains(id)).ToList();
 
             if (!allFamIns.Any())
             {
@@ -201,9 +201,9 @@ namespace LanvoRo.FamilyManager
             }
 
 
-            List<FamilyInstance> allTypes = FamilyInstances
+            List<FamilyInstance> instancesOfFamily = FamilyInstances
                 .Where(ins => ins.Symbol.FamilyName == this.Name).ToList();
-            if (allTypes.Any(ins => ins.IsHidden(activeView)))
+            if (instancesOfFamily.Any(ins => ins.IsHidden(activeView)))
             {
                 Image = System.IO.Path.Combine(AppConfig.Instance.ImageFolder, "sasuke.png");
             }

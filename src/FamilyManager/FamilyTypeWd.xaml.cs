@@ -74,12 +74,12 @@ namespace LanvoRo.FamilyManager
         {
             // Takes a snapshot of the types first, so each type's grid row can be found while the
             // bound collection is rebuilt below.
-            List<FamilySymbol> extensions = FamilySymbolExtensions.Select(ex => ex.FamilySymbol).ToList();
+            List<FamilySymbol> symbols = FamilySymbolExtensions.Select(ex => ex.FamilySymbol).ToList();
             FamilySymbolExtensions = new ObservableCollection<FamilyExtension>();
             using (Transaction renameFam = new Transaction(_doc))
             {
                 renameFam.Start("Change Family Name");
-                foreach (FamilySymbol fSym in extensions)
+                foreach (FamilySymbol fSym in symbols)
                 {
                     try
                     {
@@ -107,8 +107,8 @@ namespace LanvoRo.FamilyManager
                             // the grid keeps every type.
                             if (fSym.Name == familyOldName)
                             {
-                                FamilyExtension exAlrRen = new FamilyExtension(_doc, fSym);
-                                FamilySymbolExtensions.Add(exAlrRen);
+                                FamilyExtension unchangedRow = new FamilyExtension(_doc, fSym);
+                                FamilySymbolExtensions.Add(unchangedRow);
                                 TransferFamiliesVm.FamilyTransfer = fSym.Family;
                                 continue;
                             }
@@ -205,8 +205,8 @@ namespace LanvoRo.FamilyManager
             {
                 Button b = (Button)sender;
 
-                DataGridRow row1 = b.GetParent<DataGridRow>();
-                FamilyExtension fe = (FamilyExtension)row1.Item;
+                DataGridRow row = b.GetParent<DataGridRow>();
+                FamilyExtension fe = (FamilyExtension)row.Item;
                 famEx.Add(fe);
             }
             else

@@ -19,7 +19,7 @@ using Newtonsoft.Json;
 namespace LanvoRo.FamilyManager
 {
     /// <summary>
-    /// Interaction logic for RenameFamilyInProject.xaml
+    /// Interaction logic for RenameFamilyInProjectWd.xaml
     /// </summary>
     public partial class RenameFamilyInProjectWd : Window, INotifyPropertyChanged
     {
@@ -75,20 +75,20 @@ namespace LanvoRo.FamilyManager
                 // The settings are saved before any rename, so they persist even if the renames
                 // fail.
                 WriteJson();
-                List<Family> famFamily = _viewModel.AllFamiliesTransfer.Select(ex => ex.Family).ToList();
+                List<Family> families = _viewModel.AllFamiliesTransfer.Select(ex => ex.Family).ToList();
                 _viewModel.AllFamiliesTransfer = new ObservableCollection<FamilyExtension>();
 
                 using (Transaction renameFam = new Transaction(_viewModel.Doc))
                 {
                     renameFam.Start("Change Family Name");
-                    foreach (Family fSym in famFamily)
+                    foreach (Family family in families)
                     {
                         // Unlike the type window, a failure here only shows a message and the loop
                         // carries on. The transaction still commits the other renames.
                         try
                         {
                             // The family's row in the grid's own order, which sorting changes.
-                            int index = FamilyFiles.Items.IndexOf(FamilyFiles.Items.Cast<FamilyExtension>().First(ex => ex.Family == fSym));
+                            int index = FamilyFiles.Items.IndexOf(FamilyFiles.Items.Cast<FamilyExtension>().First(ex => ex.Family == family));
                             System.Windows.Controls.TextBox oldName = FamilyFiles.GetCellValue(index, 0, "FlName") as System.Windows.Controls.TextBox;
                             string familyOldName = oldName.Text;
 
@@ -99,29 +99,29 @@ namespace LanvoRo.FamilyManager
                                     familyOldName = familyOldName.Replace(RemoveWord, "");
                                 }
                                 var finalName = PrefixName + familyOldName + SuffixName;
-                                fSym.Name = finalName;
+                                family.Name = finalName;
                             }
                             else
                             {
                                 // An unchanged name is not written. The row is added and the loop
                                 // skips the shared add below.
-                                if (familyOldName == fSym.Name)
+                                if (familyOldName == family.Name)
                                 {
-                                    FamilyExtension exAlrRen = new FamilyExtension(_viewModel.Doc, _viewModel.Doc.ActiveView, fSym);
-                                    _viewModel.AllFamiliesTransfer.Add(exAlrRen);
+                                    FamilyExtension unchangedRow = new FamilyExtension(_viewModel.Doc, _viewModel.Doc.ActiveView, family);
+                                    _viewModel.AllFamiliesTransfer.Add(unchangedRow);
                                     continue;
                                 }
 
-                                fSym.Name = familyOldName;
+                                family.Name = familyOldName;
                             }
                         }
                         catch (Exception exception)
                         {
-                            MyMsgBox.Show("Can not rename family " + fSym.Name + "\n" + exception.Message, "LanvoRo Notification!", MessageBoxButton.OK, MessageBoxImage.None);
+                            MyMsgBox.Show("Can not rename family " + family.Name + "\n" + exception.Message, "LanvoRo Notification!", MessageBoxButton.OK, MessageBoxImage.None);
                         }
                         // Runs after the catch as well, so a family whose rename failed still gets
                         // a row in the list.
-                        FamilyExtension fExtension = new FamilyExtension(_viewModel.Doc, _viewModel.Doc.ActiveView, fSym);
+                        FamilyExtension fExtension = new FamilyExtension(_viewModel.Doc, _viewModel.Doc.ActiveView, family);
                         _viewModel.AllFamiliesTransfer.Add(fExtension);
                     }
                     renameFam.Commit();

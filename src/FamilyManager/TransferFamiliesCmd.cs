@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using LanvoRo.LanvoRoConnect;
 using LanvoRo.LanvoRoMessageBox;
-using Application = Autodesk.Revit.ApplicationServices.Application;
 using Document = Autodesk.Revit.DB.Document;
 
 namespace LanvoRo.FamilyManager
@@ -20,7 +19,6 @@ namespace LanvoRo.FamilyManager
         {
             UIApplication uiApp = commandData.Application;
             UIDocument uiDoc = uiApp.ActiveUIDocument;
-            Application app = uiApp.Application;
             Document doc = uiDoc.Document;
 
             // Project documents only. Family documents are refused before any group is started.
@@ -49,7 +47,7 @@ namespace LanvoRo.FamilyManager
                 transactionGroup.Assimilate();
             }
 
-            PluginActivityService pas = new PluginActivityService(uiApp, "InsideProject");
+            new PluginActivityService(uiApp, "InsideProject");
 
             return Result.Succeeded;
         }

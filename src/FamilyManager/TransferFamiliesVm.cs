@@ -98,7 +98,7 @@ namespace LanvoRo.FamilyManager
         /// Adds the families picked in the tree to the working list; a picked category (or
         /// category type) adds every family under it. Families already listed are skipped.
         /// </summary>
-        public void AddViews()
+        public void AddFamilies()
         {
             foreach (var row in SelectedFamiliesTransfer.SelectMany(FamilyRows))
             {
@@ -107,7 +107,7 @@ namespace LanvoRo.FamilyManager
         }
 
         /// <summary>Takes the rows picked in the working list out of it.</summary>
-        public void RemoveViews()
+        public void RemoveFamilies()
         {
             // A copy, because each removal changes the grid's selection and so this collection.
             foreach (var row in SelectedFamiliesExtension.ToList())
@@ -117,7 +117,7 @@ namespace LanvoRo.FamilyManager
         }
 
         /// <summary>Adds every family of the project to the working list.</summary>
-        public void AddAllViews()
+        public void AddAllFamilies()
         {
             foreach (var row in ProjectFamilies())
             {

@@ -16,11 +16,11 @@ namespace LanvoRo.Localization
             {
                 var configWd = new LanguageSelectorWd();
 
-                var revitHandel = uiapp.MainWindowHandle;
+                var revitHandle = uiapp.MainWindowHandle;
 
-                var helper = new System.Windows.Interop.WindowInteropHelper(configWd)
+                new System.Windows.Interop.WindowInteropHelper(configWd)
                 {
-                    Owner = revitHandel
+                    Owner = revitHandle
                 };
                 configWd.ShowDialog();
                 return Result.Cancelled;

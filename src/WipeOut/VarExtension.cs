@@ -35,7 +35,7 @@ namespace LanvoRo.WipeOut
             // Both figures come from the level's own elevation, each rounded: 3500 mm reads
             // "Elevation: 3500mm (11ft)".
             var ft = Math.Round(level.Elevation);
-            Name = $"Elevation: {Math.Round(level.Elevation.FeetToMeter())}mm ({ft}ft)";
+            Name = $"Elevation: {Math.Round(level.Elevation.FeetToMm())}mm ({ft}ft)";
             Level = level;
             IsSelected = true;
         }

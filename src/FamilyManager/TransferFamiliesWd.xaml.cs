@@ -317,8 +317,7 @@ namespace LanvoRo.FamilyManager
         {
             // Progress values are whole counts, so value % 4 is always 0 to 3. Each step shows the
             // next frame of a text spinner.
-            var v = value % 4;
-            switch (v)
+            switch (value % 4)
             {
                 case 0:
                     LinkStatus.Text = @"/";
@@ -384,7 +383,7 @@ namespace LanvoRo.FamilyManager
 
         private void RemoveFunction()
         {
-            _viewModel.RemoveViews();
+            _viewModel.RemoveFamilies();
             _viewModel.SelectedFamiliesExtension.Clear();
         }
 
@@ -393,12 +392,12 @@ namespace LanvoRo.FamilyManager
         /// </summary>
         private void FamiliesTreeView_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            _viewModel.AddViews();
+            _viewModel.AddFamilies();
             _viewModel.SelectedFamiliesTransfer.Clear();
         }
 
         /// <summary>
-        /// Hands the node picked in the tree to the view model, which AddViews reads.
+        /// Hands the node picked in the tree to the view model, which AddFamilies reads.
         /// </summary>
         private void FamiliesTreeView_OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
@@ -407,7 +406,7 @@ namespace LanvoRo.FamilyManager
         }
 
         /// <summary>
-        /// Hands the rows picked in the grid to the view model, which RemoveViews reads.
+        /// Hands the rows picked in the grid to the view model, which RemoveFamilies reads.
         /// </summary>
         private void FamiliesDataGrid_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -420,7 +419,7 @@ namespace LanvoRo.FamilyManager
 
         private void btnAddAllViews_Click(object sender, RoutedEventArgs e)
         {
-            _viewModel.AddAllViews();
+            _viewModel.AddAllFamilies();
         }
 
         private void btnRemoveAllViews_Click(object sender, RoutedEventArgs e)
@@ -575,8 +574,8 @@ namespace LanvoRo.FamilyManager
             {
                 var row = GetParent<DataGridRow>(sender as Button);
                 var index = _viewModel.AllFamiliesTransfer.IndexOf((FamilyExtension)row?.Item); //отримали індекс клітинки
-                var isolated = _viewModel.IsolateFamily(index);
-                HidePanel_OnClick();
+                _viewModel.IsolateFamily(index);
+                EnterViewMode();
                 _isolateRunning = true;
             }
             catch (Exception exception)
@@ -589,7 +588,7 @@ namespace LanvoRo.FamilyManager
         /// The window moves to the top-left corner only on the first isolate. The flag is set just
         /// after this call, so later isolates keep the window where the user left it.
         /// </summary>
-        private void HidePanel_OnClick()
+        private void EnterViewMode()
         {
             DataGridDoubleClick(false);
             ViewModePanel.Visibility = Visibility.Visible;
