@@ -70,7 +70,7 @@ namespace LanvoRo.WipeOut
         /// DeleteWarningSuper. Returns 1 when it went, 0 when Revit refused the delete; the
         /// transaction is then rolled back, so the document stays as it was.
         /// </summary>
-        public int DeleteElementIds(ElementId id, string transactionName)
+        public int DeleteElementId(ElementId id, string transactionName)
         {
             using var transaction = new Transaction(Doc);
             transaction.Start(transactionName);

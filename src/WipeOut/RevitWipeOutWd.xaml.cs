@@ -17,7 +17,7 @@ using LanvoRo.WipeOut.Windows;
 namespace LanvoRo.WipeOut;
 
 /// <summary>
-///  Interaction logic for RevitWipeOutWindow.xaml
+///  Interaction logic for RevitWipeOutWd.xaml
 /// </summary>
 public partial class RevitWipeOutWd
 {
@@ -56,8 +56,8 @@ public partial class RevitWipeOutWd
             // START
             WipeReferencePlanesCmd();
 
-            // WipeAnything IN ORDER
-            WipeAnything();
+            // THE REST IN ORDER
+            WipeModelsCmd();
             WipeAllLevelCmd();
             WipeRevitLinksCmd();
             WipeImportInstancesCmd();
@@ -99,10 +99,8 @@ public partial class RevitWipeOutWd
             var list = new FilteredElementCollector( _viewModel.Doc )
                 .OfClass( typeof( ReferencePlane ) )
                 .Where( el => el.Name.Equals( "Reference Plane" ) ).ToList();
-            var nRp = 0;
 
             var ids = list.Select( el => el.Id ).ToList();
-            nRp     = ids.Count;
 
             // _nDeleted is shared by every group and reset at the start of each one. The shared
             // Percent readout therefore shows only the current group.
@@ -112,7 +110,7 @@ public partial class RevitWipeOutWd
             P1.Visibility              = Visibility.Visible;
             foreach( var id in ids )
             {
-                nCounter += _viewModel.DeleteElementIds( id, "Delete Reference Planes" );
+                nCounter += _viewModel.DeleteElementId( id, "Delete Reference Planes" );
                 _nDeleted++;
                 // _nDeleted is a double, so this division is done in floating point. For example,
                 // 3 of 12 gives 25. With an empty list the loop never runs, so the division by a
@@ -138,7 +136,7 @@ public partial class RevitWipeOutWd
             P1.Visibility              = Visibility.Visible;
             foreach( var elId in collList )
             {
-                nCounter += _viewModel.DeleteElementIds( elId, "Delete Reference Planes" );
+                nCounter += _viewModel.DeleteElementId( elId, "Delete Reference Planes" );
                 _nDeleted++;
                 _viewModel.Percent = _nDeleted / ProgressWindow1.Maximum * 100;
                 ProgressWindow1.Dispatcher
@@ -152,9 +150,9 @@ public partial class RevitWipeOutWd
     }
 
     /// <summary>
-    ///  Wipeout Anything Command
+    ///  Wipeout Models Command
     /// </summary>
-    private void WipeAnything()
+    private void WipeModelsCmd()
     {
         var i = 0;
         if( _viewModel.WipeModels )
@@ -201,7 +199,7 @@ public partial class RevitWipeOutWd
                     // preprocessor set on it handles the warnings raised by each delete. An
                     // element whose delete throws is logged and counted like a deleted one, so the
                     // final "Deleted i/Max" total includes failed and skipped items.
-                    var ids = _viewModel.Doc.Delete( el.Id );
+                    _viewModel.Doc.Delete( el.Id );
                     P3.Text = $"Deleting... {_nDeleted}/{ProgressWindow3.Maximum}";
                 }
                 catch( Exception ex )
@@ -252,7 +250,7 @@ public partial class RevitWipeOutWd
         ProgressWindow4.Visibility = Visibility.Visible;
         foreach( var elId in collList )
         {
-            nCounter += _viewModel.DeleteElementIds( elId, "Delete Levels" );
+            nCounter += _viewModel.DeleteElementId( elId, "Delete Levels" );
             _nDeleted++;
             _viewModel.Percent = _nDeleted / ProgressWindow4.Maximum * 100;
             ProgressWindow4.Dispatcher
@@ -282,7 +280,7 @@ public partial class RevitWipeOutWd
         ProgressWindow5.Visibility = Visibility.Visible;
         foreach( var elId in collList )
         {
-            nCounter += _viewModel.DeleteElementIds( elId, "Delete Revit Links" );
+            nCounter += _viewModel.DeleteElementId( elId, "Delete Revit Links" );
             _nDeleted++;
             _viewModel.Percent = _nDeleted / ProgressWindow5.Maximum * 100;
             ProgressWindow5.Dispatcher
@@ -303,23 +301,23 @@ public partial class RevitWipeOutWd
         if( elList.Any() )
         {
             // This takes one type id per distinct type of the remaining link instances.
-            var instanceIds = elList.CusDistinctBy( ins => ins.GetTypeId() ).Select( ins => ins.GetTypeId() ).ToList();
+            var usedTypeIds = elList.CusDistinctBy( ins => ins.GetTypeId() ).Select( ins => ins.GetTypeId() ).ToList();
 
             foreach( var id in linkTypeElIds )
             {
-                if( instanceIds.Any( insId => id.ToString() == insId.ToString() ) )
+                if( usedTypeIds.Any( typeId => id.ToString() == typeId.ToString() ) )
                     continue;
 
                 // A box opens for each orphaned link type before it is deleted, so OK has to be
                 // pressed once per type.
                 MyMsgBox.Show( id + Environment.NewLine, "LanvoRo Notification!", MessageBoxButton.OK,
                     MessageBoxImage.None );
-                _viewModel.DeleteElementIds( id, "Delete Link Type" );
+                _viewModel.DeleteElementId( id, "Delete Link Type" );
             }
         }
         else
         {
-            foreach( var id in linkTypeElIds ) _viewModel.DeleteElementIds( id, "Delete Link Type" );
+            foreach( var id in linkTypeElIds ) _viewModel.DeleteElementId( id, "Delete Link Type" );
         }
     }
 
@@ -340,7 +338,7 @@ public partial class RevitWipeOutWd
             ProgressWindow6.Visibility = Visibility.Visible;
             foreach( var elId in collList )
             {
-                nCounter += _viewModel.DeleteElementIds( elId, "Delete Imported Element" );
+                nCounter += _viewModel.DeleteElementId( elId, "Delete Imported Element" );
                 _nDeleted++;
                 _viewModel.Percent = _nDeleted / ProgressWindow6.Maximum * 100;
                 ProgressWindow6.Dispatcher
@@ -364,16 +362,16 @@ public partial class RevitWipeOutWd
                 var roomIds = new FilteredElementCollector( _viewModel.Doc )
                     .OfCategory( BuiltInCategory.OST_Rooms )
                     .ToElementIds().ToList();
-                var gridIds = new FilteredElementCollector( _viewModel.Doc )
+                var gridChainIds = new FilteredElementCollector( _viewModel.Doc )
                     .OfCategory( BuiltInCategory.OST_GridChains )
                     .ToElementIds().ToList();
-                var gridIds2 = new FilteredElementCollector( _viewModel.Doc )
+                var gridIds = new FilteredElementCollector( _viewModel.Doc )
                     .OfClass( typeof( Autodesk.Revit.DB.Grid ) )
                     .ToElementIds().ToList();
                 // Rooms, grid chains and Grid elements are collected by separate queries and
                 // joined without removing duplicates. An id that appears twice is attempted twice,
                 // and it still counts toward the progress maximum.
-                var idLists = new List<List<ElementId>> { roomIds, gridIds, gridIds2 };
+                var idLists = new List<List<ElementId>> { roomIds, gridChainIds, gridIds };
                 _roomIds = idLists.SelectMany( ids => ids ).ToList();
             }
 
@@ -383,7 +381,7 @@ public partial class RevitWipeOutWd
             ProgressWindow7.Visibility = Visibility.Visible;
             foreach( var elId in collList )
             {
-                nCounter += _viewModel.DeleteElementIds( elId, "Delete Rooms" );
+                nCounter += _viewModel.DeleteElementId( elId, "Delete Rooms" );
                 _nDeleted++;
                 _viewModel.Percent = _nDeleted / ProgressWindow7.Maximum * 100;
                 ProgressWindow7.Dispatcher
@@ -410,7 +408,7 @@ public partial class RevitWipeOutWd
         ProgressWindow8.Visibility = Visibility.Visible;
         foreach( var elId in collList )
         {
-            nCounter += _viewModel.DeleteElementIds( elId, "Delete Images" );
+            nCounter += _viewModel.DeleteElementId( elId, "Delete Images" );
             _nDeleted++;
             _viewModel.Percent = _nDeleted / ProgressWindow8.Maximum * 100;
             ProgressWindow8.Dispatcher
@@ -428,66 +426,66 @@ public partial class RevitWipeOutWd
         // The picker only opens while its group's toggle is checked. The same check is used in
         // each picker handler below.
         if( WipeModels.IsChecked == false ) return;
-        var ele = new ElementList( _viewModel.UiDoc );
+        var picker = new ElementList( _viewModel.UiDoc );
         // The picker is owned by this window. The same order is used in each picker handler below.
-        ele.Owner = MainWindow;
-        ele.ShowDialog();
+        picker.Owner = MainWindow;
+        picker.ShowDialog();
         // Ok is read from the type, not the instance, and starts false each time a picker opens.
         // A picker closed without OK leaves any earlier list in place, or leaves it null so the
         // full collection is used.
         if( !ElementList.Ok ) return;
-        _models = ele.SelectedFamiliesExtension.Select( ex => ex.ElementDoc ).ToList();
+        _models = picker.SelectedFamiliesExtension.Select( ex => ex.ElementDoc ).ToList();
     }
 
 
     private void WipeLevelsBtn( object sender, RoutedEventArgs e )
     {
         if( WipeLevels.IsChecked == false ) return;
-        var ele = new LevelList( _viewModel.UiDoc );
-        ele.Owner = MainWindow;
-        ele.ShowDialog();
+        var picker = new LevelList( _viewModel.UiDoc );
+        picker.Owner = MainWindow;
+        picker.ShowDialog();
         if( !LevelList.Ok ) return;
-        _levelIds = ele.SelectedFamiliesExtension.Select( ex => ex.Level.Id ).ToList();
+        _levelIds = picker.SelectedFamiliesExtension.Select( ex => ex.Level.Id ).ToList();
     }
 
     private void WipeLinksBtn( object sender, RoutedEventArgs e )
     {
         if( WipeRevitLinks.IsChecked == false ) return;
-        var ele = new LinkList( _viewModel.UiDoc );
-        ele.Owner = MainWindow;
-        ele.ShowDialog();
+        var picker = new LinkList( _viewModel.UiDoc );
+        picker.Owner = MainWindow;
+        picker.ShowDialog();
         if( !LinkList.Ok ) return;
-        _linkIds = ele.SelectedFamiliesExtension.Select( ex => ex.LinkInstance.Id ).ToList();
+        _linkIds = picker.SelectedFamiliesExtension.Select( ex => ex.LinkInstance.Id ).ToList();
     }
 
     private void WipeCadsBtn( object sender, RoutedEventArgs e )
     {
         if( WipeImports.IsChecked == false ) return;
-        var ele = new ImportedList( _viewModel.UiDoc );
-        ele.Owner = MainWindow;
-        ele.ShowDialog();
+        var picker = new ImportedList( _viewModel.UiDoc );
+        picker.Owner = MainWindow;
+        picker.ShowDialog();
         if( !ImportedList.Ok ) return;
-        _importIds = ele.SelectedFamiliesExtension.Select( ex => ex.ImportInstanceEl.Id ).ToList();
+        _importIds = picker.SelectedFamiliesExtension.Select( ex => ex.ImportInstanceEl.Id ).ToList();
     }
 
     private void WipeRoomsBtn( object sender, RoutedEventArgs e )
     {
         if( WipeRoom.IsChecked == false ) return;
-        var ele = new RoomList( _viewModel.UiDoc );
-        ele.Owner = MainWindow;
-        ele.ShowDialog();
+        var picker = new RoomList( _viewModel.UiDoc );
+        picker.Owner = MainWindow;
+        picker.ShowDialog();
         if( !RoomList.Ok ) return;
-        _roomIds = ele.SelectedFamiliesExtension.Select( ex => ex.ElementDoc.Id ).ToList();
+        _roomIds = picker.SelectedFamiliesExtension.Select( ex => ex.ElementDoc.Id ).ToList();
     }
 
     private void WipeImagesBtn( object sender, RoutedEventArgs e )
     {
         if( WipeImages.IsChecked == false ) return;
-        var ele = new ImageList( _viewModel.UiDoc );
-        ele.Owner = MainWindow;
-        ele.ShowDialog();
+        var picker = new ImageList( _viewModel.UiDoc );
+        picker.Owner = MainWindow;
+        picker.ShowDialog();
         if( !ImageList.Ok ) return;
-        _imageIds = ele.SelectedFamiliesExtension.Select( ex => ex.ImageInstanceEl.Id ).ToList();
+        _imageIds = picker.SelectedFamiliesExtension.Select( ex => ex.ImageInstanceEl.Id ).ToList();
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ using MessageBox = System.Windows.MessageBox;
 namespace LanvoRo.WipeOut
 {
     /// <summary>
-    ///     Interaction logic for ViewWipeOut.xaml
+    ///     Interaction logic for ViewWipeOutWd.xaml
     /// </summary>
     public partial class ViewWipeOutWd
     {
@@ -100,16 +100,16 @@ namespace LanvoRo.WipeOut
                         .ToList();
                 }
 
-                // p1 sums what DeleteElementIds reports, while _nDeleted counts the ids tried, so
+                // nCounter sums what DeleteElementId reports, while _nDeleted counts the ids tried, so
                 // the final text can show fewer deleted than listed.
-                var p1 = 0;
+                var nCounter = 0;
                 var viewIds = _viewIds;
                 // The counter is shared by all five kinds, so it is reset before each kind's loop.
                 _nDeleted = 0;
                 ProgressWindow2.Maximum = viewIds.Count;
                 foreach (var viewId in viewIds)
                 {
-                    p1 += _viewModel.DeleteElementIds(viewId, "Delete Views");
+                    nCounter += _viewModel.DeleteElementId(viewId, "Delete Views");
                     _nDeleted++;
 
                     // Percent is the share of ids tried, for example 3 of 12 gives 25; with an
@@ -125,7 +125,7 @@ namespace LanvoRo.WipeOut
 
                 // The final text shows the summed deletion results against the number of ids in
                 // the list.
-                P2.Text = $"Deleted {p1}/{ProgressWindow2.Maximum} Views";
+                P2.Text = $"Deleted {nCounter}/{ProgressWindow2.Maximum} Views";
             }
         }
 
@@ -145,13 +145,13 @@ namespace LanvoRo.WipeOut
                         .ToList();
                 }
 
-                var p1 = 0;
+                var nCounter = 0;
                 var viewIds = _sectionViewIds;
                 _nDeleted = 0;
                 ProgressWindow3.Maximum = viewIds.Count;
                 foreach (var viewId in viewIds)
                 {
-                    p1 += _viewModel.DeleteElementIds(viewId, "Delete Views");
+                    nCounter += _viewModel.DeleteElementId(viewId, "Delete Views");
                     _nDeleted++;
 
                     _viewModel.Percent = _nDeleted / ProgressWindow3.Maximum * 100;
@@ -161,7 +161,7 @@ namespace LanvoRo.WipeOut
                     P3.Text = $"Deleting {_nDeleted}/{ProgressWindow3.Maximum}";
                 }
 
-                P3.Text = $"Deleted {p1}/{ProgressWindow3.Maximum} Views";
+                P3.Text = $"Deleted {nCounter}/{ProgressWindow3.Maximum} Views";
             }
         }
         
@@ -181,13 +181,13 @@ namespace LanvoRo.WipeOut
                         .ToList();
                 }
 
-                var p1 = 0;
+                var nCounter = 0;
                 var viewIds = _scheduleViewIds;
                 _nDeleted = 0;
                 ProgressWindow4.Maximum = viewIds.Count;
                 foreach (var viewId in viewIds)
                 {
-                    p1 += _viewModel.DeleteElementIds(viewId, "Delete Views");
+                    nCounter += _viewModel.DeleteElementId(viewId, "Delete Views");
                     _nDeleted++;
 
                     _viewModel.Percent = _nDeleted / ProgressWindow4.Maximum * 100;
@@ -197,7 +197,7 @@ namespace LanvoRo.WipeOut
                     P4.Text = $"Deleting {_nDeleted}/{ProgressWindow4.Maximum}";
                 }
 
-                P4.Text = $"Deleted {p1}/{ProgressWindow4.Maximum} Views";
+                P4.Text = $"Deleted {nCounter}/{ProgressWindow4.Maximum} Views";
             }
         }
         
@@ -217,13 +217,13 @@ namespace LanvoRo.WipeOut
                         .ToList();
                 }
 
-                var p1 = 0;
+                var nCounter = 0;
                 var viewIds = _sheetViewIds;
                 _nDeleted = 0;
                 ProgressWindow5.Maximum = viewIds.Count;
                 foreach (var viewId in viewIds)
                 {
-                    p1 += _viewModel.DeleteElementIds(viewId, "Delete Views");
+                    nCounter += _viewModel.DeleteElementId(viewId, "Delete Views");
                     _nDeleted++;
 
                     _viewModel.Percent = _nDeleted / ProgressWindow5.Maximum * 100;
@@ -233,7 +233,7 @@ namespace LanvoRo.WipeOut
                     P5.Text = $"Deleting {_nDeleted}/{ProgressWindow5.Maximum}";
                 }
 
-                P5.Text = $"Deleted {p1}/{ProgressWindow5.Maximum} Views";
+                P5.Text = $"Deleted {nCounter}/{ProgressWindow5.Maximum} Views";
             }
         }
         
@@ -253,13 +253,13 @@ namespace LanvoRo.WipeOut
                         .ToList();
                 }
 
-                var p1 = 0;
+                var nCounter = 0;
                 var viewIds = _threeDViewIds;
                 _nDeleted = 0;
                 ProgressWindow6.Maximum = viewIds.Count;
                 foreach (var viewId in viewIds)
                 {
-                    p1 += _viewModel.DeleteElementIds(viewId, "Delete Views");
+                    nCounter += _viewModel.DeleteElementId(viewId, "Delete Views");
                     _nDeleted++;
 
                     _viewModel.Percent = _nDeleted / ProgressWindow6.Maximum * 100;
@@ -269,7 +269,7 @@ namespace LanvoRo.WipeOut
                     P6.Text = $"Deleting {_nDeleted}/{ProgressWindow6.Maximum}";
                 }
 
-                P6.Text = $"Deleted {p1}/{ProgressWindow6.Maximum} Views";
+                P6.Text = $"Deleted {nCounter}/{ProgressWindow6.Maximum} Views";
             }
         }
 
@@ -281,63 +281,63 @@ namespace LanvoRo.WipeOut
         {
             if (WipeAllViews.IsChecked == false) return;
 
-            var wdSelectionFamilies = new ViewList(_viewModel.UiDoc);
-            wdSelectionFamilies.Owner = MainWindow;
-            wdSelectionFamilies.ShowDialog();
+            var picker = new ViewList(_viewModel.UiDoc);
+            picker.Owner = MainWindow;
+            picker.ShowDialog();
             // Ok is read as a static member of the list window type, not from this instance.
             if (!ViewList.Ok) return;
 
             // Cancelling leaves the earlier list in place; confirming with nothing selected gives
             // an empty list, so OK deletes nothing for this kind.
-            _viewIds = wdSelectionFamilies.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
+            _viewIds = picker.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
         }
         
         private void WipeSectionBtn(object sender, RoutedEventArgs e)
         {
             if (WipeSection.IsChecked == false) return;
 
-            var wdSelectionFamilies = new ViewSectionList(_viewModel.UiDoc);
-            wdSelectionFamilies.Owner = MainWindow;
-            wdSelectionFamilies.ShowDialog();
+            var picker = new ViewSectionList(_viewModel.UiDoc);
+            picker.Owner = MainWindow;
+            picker.ShowDialog();
             if (!ViewSectionList.Ok) return;
 
-            _sectionViewIds = wdSelectionFamilies.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
+            _sectionViewIds = picker.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
         }
         
         private void WipeScheduleBtn(object sender, RoutedEventArgs e)
         {
             if (WipeSchedule.IsChecked == false) return;
 
-            var wdSelectionFamilies = new ViewScheduleList(_viewModel.UiDoc);
-            wdSelectionFamilies.Owner = MainWindow;
-            wdSelectionFamilies.ShowDialog();
+            var picker = new ViewScheduleList(_viewModel.UiDoc);
+            picker.Owner = MainWindow;
+            picker.ShowDialog();
             if (!ViewScheduleList.Ok) return;
             
-            _scheduleViewIds = wdSelectionFamilies.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
+            _scheduleViewIds = picker.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
         }
         
         private void WipeSheetsBtn(object sender, RoutedEventArgs e)
         {
             if (WipeSheets.IsChecked == false) return;
 
-            var wdSelectionFamilies = new ViewSheetList(_viewModel.UiDoc);
-            wdSelectionFamilies.Owner = MainWindow;
-            wdSelectionFamilies.ShowDialog();
+            var picker = new ViewSheetList(_viewModel.UiDoc);
+            picker.Owner = MainWindow;
+            picker.ShowDialog();
             if (!ViewSheetList.Ok) return;
             
-            _sheetViewIds = wdSelectionFamilies.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
+            _sheetViewIds = picker.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
         }
         
         private void WipeThreeDBtn(object sender, RoutedEventArgs e)
         {
             if (WipeThreeD.IsChecked == false) return;
 
-            var wdSelectionFamilies = new ViewThreeDList(_viewModel.UiDoc);
-            wdSelectionFamilies.Owner = MainWindow;
-            wdSelectionFamilies.ShowDialog();
+            var picker = new ViewThreeDList(_viewModel.UiDoc);
+            picker.Owner = MainWindow;
+            picker.ShowDialog();
             if (!ViewThreeDList.Ok) return;
             
-            _threeDViewIds = wdSelectionFamilies.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
+            _threeDViewIds = picker.SelectedFamiliesExtension.Select(ex => ex.View.Id).ToList();
         }
     }
 }

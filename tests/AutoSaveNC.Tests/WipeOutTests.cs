@@ -19,17 +19,17 @@ public class WipeOutTests
     }
 
     [Fact]
-    public void DeleteElementIds_DeletesTheElementAndCountsIt()
+    public void DeleteElementId_DeletesTheElementAndCountsIt()
     {
-        Assert.Equal(1, _vm.DeleteElementIds(_level.Id, "Delete Levels"));
+        Assert.Equal(1, _vm.DeleteElementId(_level.Id, "Delete Levels"));
         Assert.Null(_doc.GetElement(_level.Id));
         Assert.True(_doc.IsModified);
     }
 
     [Fact]
-    public void DeleteElementIds_RefusedByRevit_CountsNothingAndLeavesTheDocument()
+    public void DeleteElementId_RefusedByRevit_CountsNothingAndLeavesTheDocument()
     {
-        Assert.Equal(0, _vm.DeleteElementIds(new ElementId(42), "Delete Levels"));
+        Assert.Equal(0, _vm.DeleteElementId(new ElementId(42), "Delete Levels"));
         Assert.Same(_level, _doc.GetElement(_level.Id));
         Assert.False(_doc.IsModified);
         // The transaction is closed, so the next delete can start its own.

@@ -44,8 +44,7 @@ namespace LanvoRo.WipeOut.Windows
 
             foreach (var element in elementsFlat)
             {
-                var var = new VarExtension(element);
-                AllFamiliesExtension.Add(var);
+                AllFamiliesExtension.Add(new VarExtension(element));
             }
 
             // A missing or unreadable settings file throws here and is ignored, leaving the
@@ -71,13 +70,12 @@ namespace LanvoRo.WipeOut.Windows
         }
         private void Click_Click(object sender, RoutedEventArgs e)
         {
-            var selectedFamilies = AllFamiliesExtension;
-            if (selectedFamilies.Any())
+            if (AllFamiliesExtension.Any())
             {
                 SelectNone.IsChecked = false;
             }
 
-            if (selectedFamilies.Any(v => !v.IsSelected))
+            if (AllFamiliesExtension.Any(v => !v.IsSelected))
             {
                 SelectAll.IsChecked = false;
             }
@@ -102,17 +100,17 @@ namespace LanvoRo.WipeOut.Windows
         }
         private void SelectAll_Checked(object sender, RoutedEventArgs e)
         {
-            foreach (var variante in AllFamiliesExtension)
+            foreach (var v in AllFamiliesExtension)
             {
-                variante.IsSelected = true;
+                v.IsSelected = true;
             }
         }
 
         private void SelectNone_Checked(object sender, RoutedEventArgs e)
         {
-            foreach (var variante in AllFamiliesExtension)
+            foreach (var v in AllFamiliesExtension)
             {
-                variante.IsSelected = false;
+                v.IsSelected = false;
             }
         }
         /// <summary>
@@ -127,14 +125,13 @@ namespace LanvoRo.WipeOut.Windows
                 UniqueIds = AllFamiliesExtension.Select(ex => ex.ElementDoc.UniqueId).ToList(),
                 ProjectTitle = doc.Title
             };
-            var file = JsonConvert.SerializeObject(wClass, Formatting.Indented);
-            File.WriteAllText(AppConfig.Instance.Paths.ElementList, file);
+            var json = JsonConvert.SerializeObject(wClass, Formatting.Indented);
+            File.WriteAllText(AppConfig.Instance.Paths.ElementList, json);
         }
         private void ReadJson()
         {
             var jsonText = File.ReadAllText(AppConfig.Instance.Paths.ElementList);
-            var wClass = new WipeOutClass();
-            wClass = JsonConvert.DeserializeObject<WipeOutClass>(jsonText);
+            var wClass = JsonConvert.DeserializeObject<WipeOutClass>(jsonText);
 
             // Ticks saved under another project title are ignored.
             if (doc.Title != wClass.ProjectTitle) return;

@@ -34,8 +34,7 @@ public partial class RoomList : Window
         var allElements = elements.SelectMany(ids => ids).ToList();
         foreach (var e in allElements)
         {
-            var v = new VarExtension(e);
-            AllFamiliesExtension.Add(v);
+            AllFamiliesExtension.Add(new VarExtension(e));
         }
 
         // A missing or unreadable settings file throws here and leaves both radio buttons as they
@@ -60,22 +59,21 @@ public partial class RoomList : Window
 
     private void UnCheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
+        var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
         // ToList forces the lazy Select to run; without it no flag is set.
-        x.Select(v => v.IsSelected = false).ToList();
+        selectedFamilies.Select(v => v.IsSelected = false).ToList();
     }
 
     private void CheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
-        x.Select(v => v.IsSelected = true).ToList();
+        var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
+        selectedFamilies.Select(v => v.IsSelected = true).ToList();
     }
 
     private void Click_Click(object sender, RoutedEventArgs e)
     {
-        var x = AllFamiliesExtension;
-        if (x.Any()) SelectNone.IsChecked = false;
-        if (x.Any(v => !v.IsSelected)) SelectAll.IsChecked = false;
+        if (AllFamiliesExtension.Any()) SelectNone.IsChecked = false;
+        if (AllFamiliesExtension.Any(v => !v.IsSelected)) SelectAll.IsChecked = false;
         // Clears the row highlight left by clicking inside the grid.
         DataGridMla.UnselectAll();
     }
@@ -118,9 +116,8 @@ public partial class RoomList : Window
 
     private void ReadJson()
     {
-        var r = File.ReadAllText(AppConfig.Instance.Paths.RoomList);
-        var wipeOutClass = new WipeOutClass();
-        wipeOutClass = JsonConvert.DeserializeObject<WipeOutClass>(r);
+        var json = File.ReadAllText(AppConfig.Instance.Paths.RoomList);
+        var wipeOutClass = JsonConvert.DeserializeObject<WipeOutClass>(json);
         // Flags are reused only for a document with the same title.
         if (doc.Title == wipeOutClass.ProjectTitle)
         {

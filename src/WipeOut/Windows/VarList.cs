@@ -76,13 +76,12 @@ public class VarList<T> : Window where T : Element
     }
     protected void Click_Click(object sender, RoutedEventArgs e)
     {
-        var selectedFamilies = AllFamiliesExtension;
-        if (selectedFamilies.Any())
+        if (AllFamiliesExtension.Any())
         {
             _selectNone.IsChecked = false;
         }
 
-        if (selectedFamilies.Any(v => !v.IsSelected))
+        if (AllFamiliesExtension.Any(v => !v.IsSelected))
         {
             _selectAll.IsChecked = false;
         }
@@ -105,17 +104,17 @@ public class VarList<T> : Window where T : Element
     }
     protected void SelectAll_Checked(object sender, RoutedEventArgs e)
     {
-        foreach (var variante in AllFamiliesExtension)
+        foreach (var v in AllFamiliesExtension)
         {
-            variante.IsSelected = true;
+            v.IsSelected = true;
         }
     }
 
     protected void SelectNone_Checked(object sender, RoutedEventArgs e)
     {
-        foreach (var variante in AllFamiliesExtension)
+        foreach (var v in AllFamiliesExtension)
         {
-            variante.IsSelected = false;
+            v.IsSelected = false;
         }
     }
     /// <summary>
@@ -129,14 +128,13 @@ public class VarList<T> : Window where T : Element
             UniqueIds = AllFamiliesExtension.Select(ex => ElementOf(ex).UniqueId).ToList(),
             ProjectTitle = doc.Title
         };
-        var file = JsonConvert.SerializeObject(wClass, Formatting.Indented);
-        File.WriteAllText(_jsonPath, file);
+        var json = JsonConvert.SerializeObject(wClass, Formatting.Indented);
+        File.WriteAllText(_jsonPath, json);
     }
     private void ReadJson()
     {
         var jsonText = File.ReadAllText(_jsonPath);
-        var wClass = new WipeOutClass();
-        wClass = JsonConvert.DeserializeObject<WipeOutClass>(jsonText);
+        var wClass = JsonConvert.DeserializeObject<WipeOutClass>(jsonText);
 
         if (doc.Title != wClass.ProjectTitle) return;
 

@@ -25,13 +25,12 @@ public partial class ViewList : Window
         // Set while the list is still empty, so no row is touched yet.
         SelectAll.IsChecked = true;
 
-        Autodesk.Revit.DB.ElementMulticlassFilter filter;
-        var _filters = new List<Type> { typeof(ViewSection), typeof(ViewSchedule), typeof(View3D), typeof(ViewSheet) };
+        var declaredViewTypes = new List<Type> { typeof(ViewSection), typeof(ViewSchedule), typeof(View3D), typeof(ViewSheet) };
         // The true argument makes the filter exclude these four classes, not select them.
-        filter = new Autodesk.Revit.DB.ElementMulticlassFilter(_filters, true);
+        var filter = new ElementMulticlassFilter(declaredViewTypes, true);
         // Browser views, views without a name and views without a type are left out. The sort
         // order fixes row positions.
-        var FilteredElements = new FilteredElementCollector(doc)
+        var views = new FilteredElementCollector(doc)
             .OfClass(typeof(View))
             .WhereElementIsNotElementType()
             .WherePasses(filter)
@@ -41,10 +40,9 @@ public partial class ViewList : Window
             .ThenBy(v => v.Name)
             .ToList()
             ;
-        foreach (var e in FilteredElements)
+        foreach (var e in views)
         {
-            var v = new VarExtension(e);
-            AllFamiliesExtension.Add(v);
+            AllFamiliesExtension.Add(new VarExtension(e));
         }
         
         // A missing or malformed file throws, and the dialog keeps Select all checked.
@@ -67,22 +65,21 @@ public partial class ViewList : Window
 
     private void UnCheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
+        var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
         // ToList forces the lazy Select to run.
-        x.Select(v => v.IsSelected = false).ToList();
+        selectedFamilies.Select(v => v.IsSelected = false).ToList();
     }
 
     private void CheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
-        x.Select(v => v.IsSelected = true).ToList();
+        var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
+        selectedFamilies.Select(v => v.IsSelected = true).ToList();
     }
 
     private void Click_Click(object sender, RoutedEventArgs e)
     {
-        var x = AllFamiliesExtension;
-        if (x.Any()) SelectNone.IsChecked = false;
-        if (x.Any(v => !v.IsSelected)) SelectAll.IsChecked = false;
+        if (AllFamiliesExtension.Any()) SelectNone.IsChecked = false;
+        if (AllFamiliesExtension.Any(v => !v.IsSelected)) SelectAll.IsChecked = false;
         // Clears the grid's row highlight after a box is clicked.
         DataGridMla.UnselectAll();
     }
@@ -126,9 +123,8 @@ public partial class ViewList : Window
 
     public void ReadJson()
     {
-        var r = File.ReadAllText(AppConfig.Instance.Paths.ViewList);
-        var wipeOutClass = new WipeOutClass();
-        wipeOutClass = JsonConvert.DeserializeObject<WipeOutClass>(r);
+        var json = File.ReadAllText(AppConfig.Instance.Paths.ViewList);
+        var wipeOutClass = JsonConvert.DeserializeObject<WipeOutClass>(json);
         // Reuses flags only when the document title matches the stored one.
         if (doc.Title == wipeOutClass.ProjectTitle)
         {

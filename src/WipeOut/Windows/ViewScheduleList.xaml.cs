@@ -28,8 +28,7 @@ public partial class ViewScheduleList : Window
             .Cast<ViewSchedule>().ToList();
         foreach (var e in schedules)
         {
-            var v = new VarExtension(e);
-            AllFamiliesExtension.Add(v);
+            AllFamiliesExtension.Add(new VarExtension(e));
         }
 
         // Failure to read or parse the file is swallowed, and Select all stays checked.
@@ -52,22 +51,21 @@ public partial class ViewScheduleList : Window
 
     private void UnCheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
+        var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
         // ToList is needed to run the lazy Select.
-        x.Select(v => v.IsSelected = false).ToList();
+        selectedFamilies.Select(v => v.IsSelected = false).ToList();
     }
 
     private void CheckedClick(object sender, RoutedEventArgs e)
     {
-        var x = DataGridMla.SelectedItems.Cast<VarExtension>();
-        x.Select(v => v.IsSelected = true).ToList();
+        var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
+        selectedFamilies.Select(v => v.IsSelected = true).ToList();
     }
 
     private void Click_Click(object sender, RoutedEventArgs e)
     {
-        var x = AllFamiliesExtension;
-        if (x.Any()) SelectNone.IsChecked = false;
-        if (x.Any(v => !v.IsSelected)) SelectAll.IsChecked = false;
+        if (AllFamiliesExtension.Any()) SelectNone.IsChecked = false;
+        if (AllFamiliesExtension.Any(v => !v.IsSelected)) SelectAll.IsChecked = false;
         // Drops the row highlight caused by the click.
         DataGridMla.UnselectAll();
     }
@@ -111,9 +109,8 @@ public partial class ViewScheduleList : Window
 
     private void ReadJson()
     {
-        var r = File.ReadAllText(AppConfig.Instance.Paths.ViewScheduleList);
-        var wipeOutClass = new WipeOutClass();
-        wipeOutClass = JsonConvert.DeserializeObject<WipeOutClass>(r);
+        var json = File.ReadAllText(AppConfig.Instance.Paths.ViewScheduleList);
+        var wipeOutClass = JsonConvert.DeserializeObject<WipeOutClass>(json);
         // Saved flags apply only to a document with the same title.
         if (doc.Title == wipeOutClass.ProjectTitle)
         {

@@ -36,16 +36,15 @@ namespace LanvoRo.WipeOut.Windows
 
             //Form style
             this.DataContext = this;
-            this.Icon = (System.Windows.Media.ImageSource)AppConfig.Instance.IconWindow;
+            this.Icon = AppConfig.Instance.IconWindow;
             SelectAll.IsChecked = true;
 
             // Элементы
-            var allFamilies = new FilteredElementCollector(doc).OfClass(typeof(ViewSheet)).WhereElementIsNotElementType().Cast<ViewSheet>().ToList(); ;
+            var sheets = new FilteredElementCollector(doc).OfClass(typeof(ViewSheet)).WhereElementIsNotElementType().Cast<ViewSheet>().ToList();
 
-            foreach (var fam in allFamilies)
+            foreach (var sheet in sheets)
             {
-                var fileExtension = new VarExtension(fam);
-                AllFamiliesExtension.Add(fileExtension);
+                AllFamiliesExtension.Add(new VarExtension(sheet));
             }
 
             // A missing, unreadable or malformed settings file lands in the empty catch, so every
@@ -65,16 +64,16 @@ namespace LanvoRo.WipeOut.Windows
 
         private void UnCheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
+            var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
             // ToList forces the Select to run, because the assignments happen only while it is
             // enumerated.
-            key.Select(v => v.IsSelected = false).ToList();
+            selectedFamilies.Select(v => v.IsSelected = false).ToList();
         }
 
         private void CheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
-            key.Select(v => v.IsSelected = true).ToList();
+            var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
+            selectedFamilies.Select(v => v.IsSelected = true).ToList();
         }
 
         /// <summary>
@@ -83,11 +82,10 @@ namespace LanvoRo.WipeOut.Windows
         /// </summary>
         private void Click_Click(object sender, RoutedEventArgs e)
         {
-            var key = AllFamiliesExtension;
-            if (key.Any())
+            if (AllFamiliesExtension.Any())
                 SelectNone.IsChecked = false;
 
-            if (key.Any(v => v.IsSelected == false))
+            if (AllFamiliesExtension.Any(v => v.IsSelected == false))
                 SelectAll.IsChecked = false;
 
             DataGridMla.UnselectAll();
@@ -112,17 +110,17 @@ namespace LanvoRo.WipeOut.Windows
 
         private void SelectAll_Checked(object sender, RoutedEventArgs e)
         {
-            foreach (var mla in AllFamiliesExtension)
+            foreach (var v in AllFamiliesExtension)
             {
-                mla.IsSelected = true;
+                v.IsSelected = true;
             }
         }
 
         private void SelectNone_Checked(object sender, RoutedEventArgs e)
         {
-            foreach (var mla in AllFamiliesExtension)
+            foreach (var v in AllFamiliesExtension)
             {
-                mla.IsSelected = false;
+                v.IsSelected = false;
             }
         }
 
@@ -148,8 +146,7 @@ namespace LanvoRo.WipeOut.Windows
         public void ReadJson()
         {
             var json = System.IO.File.ReadAllText(AppConfig.Instance.Paths.ViewSheetList);
-            LanvoRo.ThisApp.WipeOutClass data = new LanvoRo.ThisApp.WipeOutClass();
-            data = Newtonsoft.Json.JsonConvert.DeserializeObject<LanvoRo.ThisApp.WipeOutClass>(json);
+            var data = Newtonsoft.Json.JsonConvert.DeserializeObject<LanvoRo.ThisApp.WipeOutClass>(json);
             // Exact title match; a file saved for another project leaves the grid as it is.
             if (doc.Title == data.ProjectTitle)
             {

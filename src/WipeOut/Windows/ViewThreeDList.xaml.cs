@@ -40,16 +40,15 @@ namespace LanvoRo.WipeOut.Windows
 
             //Form style
             this.DataContext = this;
-            this.Icon = (System.Windows.Media.ImageSource)AppConfig.Instance.IconWindow;
+            this.Icon = AppConfig.Instance.IconWindow;
             SelectAll.IsChecked = true;
 
             // Элементы
-            var allFamilies = new FilteredElementCollector(doc).OfClass(typeof(View3D)).WhereElementIsNotElementType().Cast<View3D>().Where(view3D => !view3D.Title.Contains("{")).ToList();
+            var views3D = new FilteredElementCollector(doc).OfClass(typeof(View3D)).WhereElementIsNotElementType().Cast<View3D>().Where(view3D => !view3D.Title.Contains("{")).ToList();
 
-            foreach (var fam in allFamilies)
+            foreach (var view3D in views3D)
             {
-                var fileExtension = new VarExtension(fam);
-                AllFamiliesExtension.Add(fileExtension);
+                AllFamiliesExtension.Add(new VarExtension(view3D));
             }
 
             // A missing, unreadable or malformed settings file lands in the empty catch, so every
@@ -69,14 +68,14 @@ namespace LanvoRo.WipeOut.Windows
 
         private void UnCheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
-            key.Select(v => v.IsSelected = false).ToList();
+            var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
+            selectedFamilies.Select(v => v.IsSelected = false).ToList();
         }
 
         private void CheckedClick(object sender, RoutedEventArgs e)
         {
-            var key = DataGridMla.SelectedItems.Cast<VarExtension>();
-            key.Select(v => v.IsSelected = true).ToList();
+            var selectedFamilies = DataGridMla.SelectedItems.Cast<VarExtension>();
+            selectedFamilies.Select(v => v.IsSelected = true).ToList();
         }
 
         /// <summary>
@@ -85,11 +84,10 @@ namespace LanvoRo.WipeOut.Windows
         /// </summary>
         private void Click_Click(object sender, RoutedEventArgs e)
         {
-            var key = AllFamiliesExtension;
-            if (key.Any())
+            if (AllFamiliesExtension.Any())
                 SelectNone.IsChecked = false;
 
-            if (key.Any(v => v.IsSelected == false))
+            if (AllFamiliesExtension.Any(v => v.IsSelected == false))
                 SelectAll.IsChecked = false;
 
             DataGridMla.UnselectAll();
@@ -114,17 +112,17 @@ namespace LanvoRo.WipeOut.Windows
 
         private void SelectAll_Checked(object sender, RoutedEventArgs e)
         {
-            foreach (var mla in AllFamiliesExtension)
+            foreach (var v in AllFamiliesExtension)
             {
-                mla.IsSelected = true;
+                v.IsSelected = true;
             }
         }
 
         private void SelectNone_Checked(object sender, RoutedEventArgs e)
         {
-            foreach (var mla in AllFamiliesExtension)
+            foreach (var v in AllFamiliesExtension)
             {
-                mla.IsSelected = false;
+                v.IsSelected = false;
             }
         }
 
@@ -150,8 +148,7 @@ namespace LanvoRo.WipeOut.Windows
         private void ReadJson()
         {
             var json = File.ReadAllText(AppConfig.Instance.Paths.ViewThreeDList);
-            WipeOutClass data = new WipeOutClass();
-            data = JsonConvert.DeserializeObject<WipeOutClass>(json);
+            var data = JsonConvert.DeserializeObject<WipeOutClass>(json);
             if (doc.Title == data.ProjectTitle)
             {
                 data.RestoreTo(AllFamiliesExtension, ex => ex.View);
